@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Util {
+
+	public delegate void ScreenFadeCallback(bool successful);
+
+	public interface IScreenFader {
+
+		void FadeToColor(Color targetColor, float fadeTime, bool ignoreTimeScale, ScreenFadeCallback callback);
+		void FadeToClear(float fadeTime, bool ignoreTimeScale, ScreenFadeCallback callback);
+	}
+
+}

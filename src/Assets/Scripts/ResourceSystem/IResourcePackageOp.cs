@@ -1,0 +1,7 @@
+using System;
+
+namespace GalsaNia.BlackMirror.ResourceSystem {
+	public interface IResourcePackageOp {
+		void AddPostAction (Action action);
+	}
+}

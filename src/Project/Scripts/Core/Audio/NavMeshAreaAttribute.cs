@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace GalsaNia.Audio
+{
+	public class NavMeshAreaAttribute : PropertyAttribute
+	{
+		public NavMeshAreaAttribute ()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Assets.Code.Scripts.Benchmark
+{
+    public class BenchmarkPointOfInterest : MonoBehaviour
+    {
+        public string Id;
+        public BenchmarkCombatType CombatType;
+
+    }
+}
