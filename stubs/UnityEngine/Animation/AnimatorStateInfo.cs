@@ -1,0 +1,54 @@
+// Stand-in for the Unity engine: AnimatorStateInfo, what an Animator tells about the state of a layer.
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        private int _fullPathHash;
+        private int _shortNameHash;
+        private float _normalizedTime;
+        private float _length;
+        private float _speed;
+        private float _speedMultiplier;
+
+        internal AnimatorStateInfo(int fullPathHash, int shortNameHash, float normalizedTime, float length)
+        {
+            _fullPathHash = fullPathHash;
+            _shortNameHash = shortNameHash;
+            _normalizedTime = normalizedTime;
+            _length = length;
+            _speed = 1f;
+            _speedMultiplier = 1f;
+        }
+
+        public int fullPathHash
+        {
+            get { return _fullPathHash; }
+        }
+
+        public float normalizedTime
+        {
+            get { return _normalizedTime; }
+        }
+
+        public float length
+        {
+            get { return _length; }
+        }
+
+        public float speed
+        {
+            get { return _speed; }
+        }
+
+        public float speedMultiplier
+        {
+            get { return _speedMultiplier; }
+        }
+
+        public bool IsName(string name)
+        {
+            var hash = Animator.StringToHash(name);
+            return hash == _fullPathHash || hash == _shortNameHash;
+        }
+    }
+}

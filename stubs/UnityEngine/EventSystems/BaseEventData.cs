@@ -1,0 +1,19 @@
+// Stand-in for the Unity engine: BaseEventData, the data sent with a UI event.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+        private readonly EventSystem _eventSystem;
+
+        public BaseEventData(EventSystem eventSystem)
+        {
+            _eventSystem = eventSystem;
+        }
+
+        public GameObject selectedObject
+        {
+            get { return _eventSystem.currentSelectedGameObject; }
+            set { _eventSystem.SetSelectedGameObject(value, this); }
+        }
+    }
+}

@@ -1,0 +1,202 @@
+// Stand-in for the Unity engine: scenes. Scenes are engine content that is not written, so loading one that isn't there logs Unity's error.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode
+    {
+        Single = 0,
+        Additive = 1
+    }
+
+    public struct Scene
+    {
+        private readonly int _handle;
+
+        internal Scene(int handle)
+        {
+            _handle = handle;
+        }
+
+        public int handle
+        {
+            get { return _handle; }
+        }
+
+        public string name
+        {
+            get { return IsValid() ? SceneManager.Names[_handle] : null; }
+        }
+
+        public string path
+        {
+            get { return name; }
+        }
+
+        public int buildIndex
+        {
+            get { return IsValid() ? _handle - 1 : -1; }
+        }
+
+        public bool isLoaded
+        {
+            get { return IsValid(); }
+        }
+
+        public int rootCount
+        {
+            get { return GetRootGameObjects().Length; }
+        }
+
+        public bool IsValid()
+        {
+            return _handle > 0 && SceneManager.Names.ContainsKey(_handle);
+        }
+
+        public GameObject[] GetRootGameObjects()
+        {
+            var self = this;
+            return PlayerLoop.GameObjects.Where(g => g.transform.parent == null && g.scene == self).ToArray();
+        }
+
+        public static bool operator ==(Scene lhs, Scene rhs)
+        {
+            return lhs._handle == rhs._handle;
+        }
+
+        public static bool operator !=(Scene lhs, Scene rhs)
+        {
+            return lhs._handle != rhs._handle;
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Scene && ((Scene)other)._handle == _handle;
+        }
+
+        public override int GetHashCode()
+        {
+            return _handle;
+        }
+    }
+
+    public static class SceneManager
+    {
+        internal static readonly Dictionary<int, string> Names = new Dictionary<int, string>();
+        private static Scene _activeScene;
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
+        public static event Action<Scene> sceneUnloaded;
+
+        static SceneManager()
+        {
+            Reset();
+        }
+
+        internal static Scene DontDestroyOnLoadScene
+        {
+            get { return new Scene(-1); }
+        }
+
+        internal static void Reset()
+        {
+            Names.Clear();
+            Names[1] = string.Empty;
+            _activeScene = new Scene(1);
+        }
+
+        public static int sceneCount
+        {
+            get { return Names.Count; }
+        }
+
+        public static Scene GetActiveScene()
+        {
+            return _activeScene;
+        }
+
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (!scene.IsValid())
+            {
+                return false;
+            }
+            _activeScene = scene;
+            return true;
+        }
+
+        public static Scene GetSceneAt(int index)
+        {
+            return new Scene(Names.Keys.OrderBy(k => k).ElementAt(index));
+        }
+
+        public static Scene GetSceneByName(string name)
+        {
+            foreach (var entry in Names)
+            {
+                if (entry.Value == name)
+                {
+                    return new Scene(entry.Key);
+                }
+            }
+            return new Scene(0);
+        }
+
+        public static void LoadScene(string sceneName)
+        {
+            LoadScene(sceneName, LoadSceneMode.Single);
+        }
+
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            LogMissing(sceneName);
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName)
+        {
+            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            LogMissing(sceneName);
+            return null;
+        }
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            return UnloadSceneAsync(GetSceneByName(sceneName));
+        }
+
+        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        {
+            if (!scene.IsValid() || scene == _activeScene && Names.Count == 1)
+            {
+                Debug.LogError("Scene to unload is invalid");
+                return null;
+            }
+            foreach (var root in scene.GetRootGameObjects())
+            {
+                Object.Destroy(root);
+            }
+            Names.Remove(scene.handle);
+            if (scene == _activeScene)
+            {
+                _activeScene = new Scene(Names.Keys.Min());
+            }
+            if (sceneUnloaded != null)
+            {
+                sceneUnloaded(scene);
+            }
+            return new AsyncOperation();
+        }
+
+        private static void LogMissing(string sceneName)
+        {
+            Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.\nTo add a scene to the build settings use the menu File->Build Settings...");
+        }
+    }
+}
