@@ -1,0 +1,7 @@
+namespace GalsaNia.PlatformToolkit
+{
+    public abstract class AbstractInputManager
+    {
+        public abstract bool HasSelectedController { get; }
+    }
+}

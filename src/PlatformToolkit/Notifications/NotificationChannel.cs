@@ -1,0 +1,7 @@
+namespace GalsaNia.PlatformToolkit.Notifications
+{
+    public enum NotificationChannel
+    {
+        Storage
+    }
+}
