@@ -1,0 +1,6 @@
+namespace GalsaNia.GameCoreLib.Assets
+{
+    public class AssetPool
+    {
+    }
+}

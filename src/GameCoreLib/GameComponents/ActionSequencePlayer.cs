@@ -1,0 +1,6 @@
+namespace GalsaNia.GameCoreLib.GameComponents
+{
+    public class ActionSequencePlayer
+    {
+    }
+}

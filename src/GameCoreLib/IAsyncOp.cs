@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib
+{
+    public interface IAsyncOp
+    {
+        bool IsDone { get; }
+
+        float Progress { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib
+{
+    public interface IMessage
+    {
+        object Sender { get; }
+    }
+}

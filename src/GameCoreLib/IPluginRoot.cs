@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib
+{
+    public interface IPluginRoot
+    {
+        void Configure(IServiceManager services);
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib
+{
+    public interface IRemoteMessageBus
+    {
+        void RecieveRemoteMessage(IMessage message);
+    }
+}

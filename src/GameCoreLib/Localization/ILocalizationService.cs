@@ -1,0 +1,11 @@
+namespace GalsaNia.GameCoreLib.Localization
+{
+    public interface ILocalizationService
+    {
+        bool HasKey(string locaKey);
+
+        string LocalizeString(string locaKey, string @default = null);
+
+        string[][] GetMissingKeys();
+    }
+}

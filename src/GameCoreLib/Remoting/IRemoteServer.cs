@@ -1,0 +1,6 @@
+namespace GalsaNia.GameCoreLib.Remoting
+{
+    public interface IRemoteServer
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace GalsaNia.GameCoreLib
+{
+    public enum UpdatePriority
+    {
+        Default = 0,
+        Normal = Default
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.StateChart.Engine
+{
+    public class DataBindingFactory : IDataBindingFactory
+    {
+    }
+}
