@@ -1,7 +1,8 @@
 using System.Linq;
 using System.Text;
+using GalsaNia.GameCoreLib.Jobs;
 
-namespace GalsaNia.GameCoreLib.Jobs
+namespace GalsaNia.GameCoreLib.Util
 {
     public static class JobUtil
     {
