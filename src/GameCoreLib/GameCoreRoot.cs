@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using GalsaNia.GameCoreLib.Assets;
+using GalsaNia.GameCoreLib.Assets.Serialization;
 using GalsaNia.GameCoreLib.GameComponents;
 using GalsaNia.GameCoreLib.Jobs;
 
@@ -33,7 +34,13 @@ namespace GalsaNia.GameCoreLib
             root._services.RegisterInstance<IJobSystem>(root._jobs);
             root._services.RegisterSingleton<AssetPool, AssetPool>(string.Empty);
             root._services.RegisterSingleton<ActionSequencePlayer, ActionSequencePlayer>(string.Empty);
+            root._services.RegisterSingleton<IQTESystem, DefaultQTESystem>(string.Empty);
+            root._services.RegisterSingleton<IDialogSystem, DefaultDialogSystem>(string.Empty);
             root._services.RegisterSingleton<StateChart.Engine.IDataBindingFactory, StateChart.Engine.DataBindingFactory>(string.Empty);
+            root._services.RegisterSingleton<AssetSerializer, AssetSerializer>(string.Empty);
+            root._services.RegisterAlias<IXmlAssetSerializer, AssetSerializer>(string.Empty);
+            root._services.RegisterAlias<IAssetModificationsSerializer, AssetSerializer>(string.Empty);
+            root._services.RegisterAlias<IAssetSerializer, AssetSerializer>(string.Empty);
             foreach (var plugin in plugins)
             {
                 plugin.Configure(root._services);

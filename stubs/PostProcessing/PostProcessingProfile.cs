@@ -9,5 +9,6 @@ namespace UnityEngine.PostProcessing
         public MotionBlurModel motionBlur = new MotionBlurModel();
         public ColorGradingModel colorGrading = new ColorGradingModel();
         public GrainModel grain = new GrainModel();
+        public VignetteModel vignette = new VignetteModel();
     }
 }

@@ -81,6 +81,7 @@ namespace GalsaNia.GameCoreLib.Jobs
 
         public void AddSubJob(uint phase, IJob job)
         {
+            JobSystem.Adopt(job);
             Add(new Task { Phase = phase, Kind = TaskKind.SubJob, SubJob = job });
         }
 

@@ -10,6 +10,7 @@ namespace GalsaNia.GameCoreLib.Jobs
     {
         private static readonly ConditionalWeakTable<IJob, object> _started = new ConditionalWeakTable<IJob, object>();
         private static readonly ConditionalWeakTable<IJob, object> _completed = new ConditionalWeakTable<IJob, object>();
+        private static readonly ConditionalWeakTable<IJob, object> _adopted = new ConditionalWeakTable<IJob, object>();
         private readonly Thread _mainThread;
         private readonly Queue<KeyValuePair<Action, ManualResetEvent>> _mainThreadActions = new Queue<KeyValuePair<Action, ManualResetEvent>>();
         private readonly List<IJob> _jobs = new List<IJob>();
@@ -82,6 +83,14 @@ namespace GalsaNia.GameCoreLib.Jobs
             }
             foreach (var job in jobs)
             {
+                if (IsAdopted(job))
+                {
+                    lock (_jobs)
+                    {
+                        _jobs.Remove(job);
+                    }
+                    continue;
+                }
                 if (!Advance(job))
                 {
                     continue;
@@ -91,6 +100,28 @@ namespace GalsaNia.GameCoreLib.Jobs
                     _jobs.Remove(job);
                 }
                 TryComplete(job);
+            }
+        }
+
+        // A sub-job runs in its parent's phase: the parent starts and completes it, not the job system.
+        internal static void Adopt(IJob job)
+        {
+            lock (_adopted)
+            {
+                object marker;
+                if (!_adopted.TryGetValue(job, out marker))
+                {
+                    _adopted.Add(job, job);
+                }
+            }
+        }
+
+        private static bool IsAdopted(IJob job)
+        {
+            lock (_adopted)
+            {
+                object marker;
+                return _adopted.TryGetValue(job, out marker);
             }
         }
 

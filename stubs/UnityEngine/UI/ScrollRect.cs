@@ -240,5 +240,18 @@ namespace UnityEngine.UI
             }
             return bounds;
         }
+
+        // Nothing drags here; the handlers are there for subclasses to override.
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData)
+        {
+        }
     }
 }

@@ -103,26 +103,10 @@ namespace BlackMirror.Tests.Framework
             }
         }
 
-        private class Plugin : IPluginRoot
-        {
-            private readonly Action<IServiceManager> _configure;
-
-            public Plugin(Action<IServiceManager> configure)
-            {
-                _configure = configure;
-            }
-
-            public void Configure(IServiceManager services)
-            {
-                services.RegisterInstance<IUpdateProvider>(null, new GameObject("# ROOT #").AddComponent<GameUpdater>());
-                _configure(services);
-            }
-        }
-
         [Fact]
         public void SingletonGetsTheServicesItsConstructorAsksFor()
         {
-            GameCoreRoot.Create(new Plugin(services =>
+            GameCoreRoot.Create(new TestPlugin(services =>
             {
                 services.RegisterSingleton<Store, Store>(string.Empty);
                 services.RegisterSingleton<Consumer, Consumer>(string.Empty);
@@ -140,7 +124,7 @@ namespace BlackMirror.Tests.Framework
         [Fact]
         public void InitializableWaitsUntilItMayInitialize()
         {
-            var root = GameCoreRoot.Create(new Plugin(services =>
+            var root = GameCoreRoot.Create(new TestPlugin(services =>
             {
                 services.RegisterSingleton<Second, Second>(string.Empty);
                 services.RegisterSingleton<First, First>(string.Empty);
@@ -156,7 +140,7 @@ namespace BlackMirror.Tests.Framework
         [Fact]
         public void FailingInitializationEndsTheOpWithItsException()
         {
-            var root = GameCoreRoot.Create(new Plugin(services => services.RegisterSingleton<Failing, Failing>(string.Empty)));
+            var root = GameCoreRoot.Create(new TestPlugin(services => services.RegisterSingleton<Failing, Failing>(string.Empty)));
 
             var op = (InitializationOp)root.Initialize();
             Frames.Until(() => op.IsDone);
@@ -167,7 +151,7 @@ namespace BlackMirror.Tests.Framework
         [Fact]
         public void RunInMainThreadFromAWorkerIsServedByTheFrameLoop()
         {
-            var root = GameCoreRoot.Create(new Plugin(services => { }));
+            var root = GameCoreRoot.Create(new TestPlugin(services => { }));
             root.Initialize();
             var jobs = ServiceLocator.GetService<IJobSystem>();
             var mainThread = Thread.CurrentThread;
@@ -188,7 +172,7 @@ namespace BlackMirror.Tests.Framework
         [Fact]
         public void JobRunsItsPhasesInOrderBeforeOnComplete()
         {
-            var root = GameCoreRoot.Create(new Plugin(services => { }));
+            var root = GameCoreRoot.Create(new TestPlugin(services => { }));
             root.Initialize();
             var jobs = ServiceLocator.GetService<IJobSystem>();
             var order = new List<string>();
@@ -229,7 +213,7 @@ namespace BlackMirror.Tests.Framework
         [Fact]
         public void MessageStopsReachingASubscriberAfterUnsubscribeAll()
         {
-            var root = GameCoreRoot.Create(new Plugin(services => { }));
+            var root = GameCoreRoot.Create(new TestPlugin(services => { }));
             var bus = ServiceLocator.GetService<IMessageBus>();
             var listener = new Listener();
             bus.Subscribe<GameRootInitializedMessage>(listener.OnInitialized);

@@ -1,4 +1,4 @@
-namespace GalsaNia.GameCoreLib.Localization
+namespace GalsaNia.GameCoreLib
 {
     public interface ILocalizationService
     {

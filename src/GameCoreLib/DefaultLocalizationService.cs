@@ -3,7 +3,7 @@ using System.Linq;
 using GalsaNia.GameCoreLib.Assets;
 using GalsaNia.GameCoreLib.Jobs;
 
-namespace GalsaNia.GameCoreLib.Localization
+namespace GalsaNia.GameCoreLib
 {
     // Answers with the default text and keeps the keys it was asked for and didn't know, with their defaults.
     public class DefaultLocalizationService : ILocalizationService

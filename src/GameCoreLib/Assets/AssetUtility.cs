@@ -1,0 +1,10 @@
+namespace GalsaNia.GameCoreLib.Assets
+{
+    public static class AssetUtility
+    {
+        public static string GetFilename(Asset asset)
+        {
+            return asset.SourceFile;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public class CompanionComponent : AssetComponent, ICompanionComponent
+    {    }
+}

@@ -1,0 +1,12 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public class ContextReciever : AssetComponent, IContextReciever
+    {
+        // A reciever is in the root contexts that its property "RootContexts" lists; one listing none is in all.
+        public bool IsInRootContext(AssetRef<IContextProvider> rootContext)
+        {
+            var roots = GetList("RootContexts");
+            return roots.Count == 0 || rootContext != null && roots.Contains(rootContext.AssetId);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public enum DialogOptionAlignment
+    {
+        TopLeft,
+        Top,
+        TopRight,
+        CenterLeft,
+        Center,
+        CenterRight,
+        BottomLeft,
+        Bottom,
+        BottomRight
+    }
+}

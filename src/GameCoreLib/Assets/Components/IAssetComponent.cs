@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public interface IAssetComponent
+    {
+        Asset Owner { get; }
+    }
+}

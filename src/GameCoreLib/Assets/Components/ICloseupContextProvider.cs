@@ -1,0 +1,5 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public interface ICloseupContextProvider : IContextProvider
+    {    }
+}

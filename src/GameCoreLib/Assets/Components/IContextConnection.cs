@@ -1,0 +1,13 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public interface IContextConnection
+    {
+        AssetRef<IContextProvider> From { get; }
+
+        AssetRef<IContextProvider> To { get; }
+
+        bool Enabled { get; }
+
+        bool Passable { get; }
+    }
+}

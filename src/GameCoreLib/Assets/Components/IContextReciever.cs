@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public interface IContextReciever : IAssetComponent
+    {
+        bool IsInRootContext(AssetRef<IContextProvider> rootContext);
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public interface IDiaryEntryComponent : IAssetComponent
+    {
+        bool Active { get; set; }
+
+        AssetRef<ITextComponent> Text { get; }
+    }
+}

@@ -1,0 +1,8 @@
+using GalsaNia.GameCoreLib.GameComponents;
+
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public interface IGameSnapshotProviderComponent : IGameSnapshot, IAssetComponent
+    {
+    }
+}

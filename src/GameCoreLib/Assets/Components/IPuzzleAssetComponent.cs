@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public interface IPuzzleAssetComponent : IAssetRepresentationComponent
+    {
+        bool Solved { get; set; }
+
+        void ShowPuzzle(bool lockPuzzle);
+    }
+}

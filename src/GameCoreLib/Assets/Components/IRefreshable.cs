@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public interface IRefreshable
+    {
+        void Refresh();
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib.Assets.Components
+{
+    public interface ITriggerComponent : IAssetComponent
+    {
+        void Enter();
+
+        void Exit();
+    }
+}

@@ -1,0 +1,26 @@
+using GalsaNia.GameCoreLib.Assets;
+
+namespace GalsaNia.GameCoreLib.GameComponents
+{
+    // Hands the result of a QTE stage to the stage's logic as the event "stage.Success" or "stage.Fail".
+    public class DefaultQTESystem : IQTESystem
+    {
+        private readonly AssetPool _pool;
+
+        public DefaultQTESystem(AssetPool pool)
+        {
+            _pool = pool;
+        }
+
+        public void FinishStage(string stageId, QTEResult result)
+        {
+            var stage = _pool.GetAssetById(stageId);
+            if (stage == null || stage.Logic.Component == null)
+            {
+                Logger.Log("QTE stage '" + stageId + "' has no logic for its result " + result);
+                return;
+            }
+            stage.Logic.Component.SendEvent("stage." + result, stageId);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib.GameComponents
+{
+    public interface ICameraManagerCore
+    {
+        string ActiveCameraId { get; set; }
+    }
+}

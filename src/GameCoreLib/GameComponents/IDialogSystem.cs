@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib.GameComponents
+{
+    public interface IDialogSystem
+    {
+        void SelectOption(string id);
+    }
+}

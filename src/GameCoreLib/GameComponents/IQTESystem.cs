@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib.GameComponents
+{
+    public interface IQTESystem
+    {
+        void FinishStage(string stageId, QTEResult result);
+    }
+}

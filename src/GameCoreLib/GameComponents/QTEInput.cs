@@ -1,0 +1,10 @@
+namespace GalsaNia.GameCoreLib.GameComponents
+{
+    public enum QTEInput
+    {
+        QTEA,
+        QTEB,
+        QTEX,
+        QTEY
+    }
+}

@@ -1,0 +1,8 @@
+namespace GalsaNia.GameCoreLib.GameComponents
+{
+    public enum QTEResult
+    {
+        Success,
+        Fail
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib.GameComponents
+{
+    public enum QTEStageDifficulty
+    {
+        Easy,
+        Normal,
+        Hard
+    }
+}

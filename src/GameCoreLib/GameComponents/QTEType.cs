@@ -1,0 +1,14 @@
+namespace GalsaNia.GameCoreLib.GameComponents
+{
+    public enum QTEType
+    {
+        ButtonMash,
+        SinglePress,
+        SinglePressHold,
+        Circle,
+        Balancing,
+        Pendulum,
+        Button = SinglePress,
+        LongButton = SinglePressHold
+    }
+}

@@ -1,0 +1,12 @@
+namespace GalsaNia.GameCoreLib.Messages
+{
+    public class ActionSequencePlayerBlockingChangedMessage : MessageBase
+    {
+        public ActionSequencePlayerBlockingChangedMessage(object sender, bool blocking) : base(sender)
+        {
+            Blocking = blocking;
+        }
+
+        public bool Blocking { get; private set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib.Messages
+{
+    public class AllAssetsLoadedMessage : MessageBase
+    {
+        public AllAssetsLoadedMessage(object sender) : base(sender)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib.Messages
+{
+    public class CreditsFinishedMessage : MessageBase
+    {
+        public CreditsFinishedMessage(object sender) : base(sender)
+        {
+        }
+    }
+}

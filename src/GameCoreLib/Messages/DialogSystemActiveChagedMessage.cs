@@ -1,0 +1,12 @@
+namespace GalsaNia.GameCoreLib.Messages
+{
+    public class DialogSystemActiveChagedMessage : MessageBase
+    {
+        public DialogSystemActiveChagedMessage(object sender, bool active) : base(sender)
+        {
+            Active = active;
+        }
+
+        public bool Active { get; private set; }
+    }
+}

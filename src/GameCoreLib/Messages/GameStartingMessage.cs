@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib.Messages
+{
+    public class GameStartingMessage : MessageBase
+    {
+        public GameStartingMessage(object sender) : base(sender)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace GalsaNia.GameCoreLib.Messages
+{
+    public enum MovementResult
+    {
+        Complete = 0,
+        Abort = 1,
+        Error = 2,
+        Succeeded = Complete
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib.Messages
+{
+    public class StartCreditsMessage : MessageBase
+    {
+        public StartCreditsMessage(object sender) : base(sender)
+        {
+        }
+    }
+}

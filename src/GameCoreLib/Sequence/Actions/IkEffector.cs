@@ -1,0 +1,8 @@
+namespace GalsaNia.GameCoreLib.Sequence.Actions
+{
+    public enum IkEffector
+    {
+        LeftHand,
+        RightHand
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib.Sequence.Actions
+{
+    public class ResetClothAction : SeqAction
+    {
+        public string SceneObjectId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using GalsaNia.GameCoreLib.Assets.Components;
+
+namespace GalsaNia.GameCoreLib.Views
+{
+    public interface IQuestlogView
+    {
+        void UpdateEntry(IQuestlogEntryComponent entry);
+
+        void UpdateAllEntries();
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.GameCoreLib.Views
+{
+    public interface IStubView
+    {
+        void ShowStubText(string content);
+    }
+}

@@ -1,0 +1,11 @@
+using GalsaNia.GameCoreLib.Assets.Components;
+
+namespace GalsaNia.GameCoreLib.Views
+{
+    public interface ITutorialView
+    {
+        void SetTutorialText(ITextComponent text);
+
+        void SetTutorialImage(string imageId);
+    }
+}
