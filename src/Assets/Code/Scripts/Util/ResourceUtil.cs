@@ -1,5 +1,5 @@
 using GalsaNia.BlackMirror.ResourceSystem;
-using GalsaNia.BlackMirror.ResourceSystem.ResourceManifest;
+using static GalsaNia.BlackMirror.ResourceSystem.ResourceManifest;
 using UnityEngine;
 
 namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util

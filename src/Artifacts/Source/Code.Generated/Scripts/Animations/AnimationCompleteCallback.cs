@@ -1,0 +1,4 @@
+namespace GalsaNia.Animations
+{
+    public delegate void AnimationCompleteCallback(AnimationResult result);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace GalsaNia.Animations
+{
+    public delegate void AnimationLoadedCallback(AnimationClip clip);
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.Animations
+{
+    public enum AnimationResult
+    {
+        Success,
+        Failed,
+        Aborted
+    }
+}

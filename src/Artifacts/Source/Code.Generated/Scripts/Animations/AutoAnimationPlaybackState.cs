@@ -1,0 +1,10 @@
+namespace GalsaNia.Animations
+{
+    public enum AutoAnimationPlaybackState
+    {
+        Loading,
+        Ready,
+        Playing,
+        Done
+    }
+}

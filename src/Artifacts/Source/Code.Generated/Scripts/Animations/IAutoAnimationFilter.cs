@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using GalsaNia.Animations.Config;
+
+namespace GalsaNia.Animations
+{
+    public interface IAutoAnimationFilter
+    {
+        AutoAnimationAnimConfig FilterAnimations(AutoAnimationController sender, IEnumerable<AutoAnimationAnimConfig> animations);
+    }
+}

@@ -1,0 +1,4 @@
+namespace GalsaNia.Animations
+{
+    public delegate void VisualStateChangedHandler(IAnimationProvider sender, string newStateName);
+}

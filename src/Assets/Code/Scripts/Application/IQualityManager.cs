@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Application
+{
+    public interface IQualityManager
+    {
+        void SetCutsceneCamera(GameObject instance);
+    }
+}

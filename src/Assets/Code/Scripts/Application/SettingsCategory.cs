@@ -1,0 +1,9 @@
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Application
+{
+    public enum SettingsCategory
+    {
+        Quality,
+        Game,
+        Audio
+    }
+}

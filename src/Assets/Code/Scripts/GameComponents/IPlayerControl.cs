@@ -1,0 +1,7 @@
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.GameComponents
+{
+    public interface IPlayerControl
+    {
+        SceneObjectIdentifier CurrentPlayerRepresentation { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts
+{
+    public interface IContextResourceMapping
+    {
+        IEnumerable<string> GetRequiredPackagesForContextIds(string[] contextIds);
+    }
+}

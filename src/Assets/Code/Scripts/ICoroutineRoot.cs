@@ -1,0 +1,10 @@
+using System.Collections;
+using UnityEngine;
+
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts
+{
+    public interface ICoroutineRoot
+    {
+        Coroutine RunAsync(IEnumerator routine);
+    }
+}

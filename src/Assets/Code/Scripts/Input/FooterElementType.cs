@@ -1,0 +1,9 @@
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
+{
+	public enum FooterElementType
+	{
+		// shown while the layer is not blocked
+		Always,
+		OnlyTopLayer
+	}
+}

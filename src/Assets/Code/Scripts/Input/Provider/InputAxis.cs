@@ -1,0 +1,30 @@
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider
+{
+	public enum InputAxis
+	{
+		UIHorizontal,
+		UIVertical,
+		MoveCharHorizontal,
+		MoveCharVertical,
+		RotateCameraHorizontal,
+		RotateCameraVertical,
+		MoveCloseupCameraHorizontal,
+		MoveCloseupCameraVertical,
+		MoveCircleQTEHorizontal,
+		MoveCircleQTEVertical,
+		MoveItemHorizontal,
+		MoveItemVertical,
+		RotateItemHorizontal,
+		RotateItemVertical,
+		ZoomItem,
+		MovePuzzleCursorHorizontal,
+		MovePuzzleCursorVertical,
+		ScrollPuzzleHorizontal,
+		ScrollPuzzleVertical,
+		ScrollArtGalleryHorizontal,
+		ScrollArtGalleryVertical,
+		ScrollDiaryEntryViewerVertical,
+		ScrollQuestlogVertical,
+		ScrollCreditsVertical
+	}
+}

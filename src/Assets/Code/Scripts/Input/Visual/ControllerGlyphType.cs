@@ -1,0 +1,9 @@
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Visual
+{
+    public enum ControllerGlyphType
+    {
+        None,
+        XBox,
+        Playstation
+    }
+}

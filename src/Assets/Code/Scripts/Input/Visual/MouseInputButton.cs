@@ -1,0 +1,8 @@
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Visual
+{
+    public enum MouseInputButton
+    {
+        LeftClick,
+        RightClick
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.SoundSystem
+{
+    public interface IAudioListenerControl
+    {
+    }
+}

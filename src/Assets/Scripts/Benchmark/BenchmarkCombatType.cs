@@ -1,0 +1,4 @@
+namespace Assets.Code.Scripts.Benchmark {
+	public enum BenchmarkCombatType {
+	}
+}

@@ -1,0 +1,5 @@
+namespace Assets.Code.Scripts.Benchmark {
+	public interface IBenchmarkRunner {
+		void RunBenchmark();
+	}
+}

@@ -1,0 +1,5 @@
+namespace Assets.Code.Scripts.Benchmark {
+	public enum MaterialTestCase {
+		MissingMaterial
+	}
+}

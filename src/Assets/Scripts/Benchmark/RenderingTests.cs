@@ -1,0 +1,6 @@
+namespace Assets.Code.Scripts.Benchmark {
+	public enum RenderingTests {
+		LowSceneFps,
+		LowShotFps
+	}
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Debugging
+{
+    public interface IGameplayRecord
+    {
+        string Message { get; }
+    }
+}

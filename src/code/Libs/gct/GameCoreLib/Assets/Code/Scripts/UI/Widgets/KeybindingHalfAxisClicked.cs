@@ -1,0 +1,1 @@
+public delegate void KeybindingHalfAxisClicked(KeybindingAxisWidget widget, bool inverted);

@@ -1,0 +1,6 @@
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.AttachmentSystem
+{
+    public interface IAttachmentSystem
+    {
+    }
+}

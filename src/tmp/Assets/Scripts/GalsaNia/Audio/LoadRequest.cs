@@ -1,0 +1,7 @@
+namespace GalsaNia.Audio
+{
+	public interface LoadRequest
+	{
+		bool Update();
+	}
+}
