@@ -5,7 +5,6 @@ using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
 using GalsaNia.GameCoreLib;
 using UnityEngine;
 using GalsaNia.GameCoreLib.Assets.Components;
-using GalsaNia.GameCoreLib.Debugging;
 using System.Linq;
 using System;
 using GalsaNia.GameCoreLib.GameComponents;

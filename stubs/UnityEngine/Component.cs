@@ -118,6 +118,11 @@ namespace UnityEngine
             _gameObject.GetComponentsInChildren(includeInactive, results);
         }
 
+        public Component[] GetComponentsInChildren(Type type)
+        {
+            return _gameObject.GetComponentsInChildren(type);
+        }
+
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             return _gameObject.GetComponentsInChildren(type, includeInactive);

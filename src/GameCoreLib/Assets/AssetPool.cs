@@ -25,11 +25,11 @@ namespace GalsaNia.GameCoreLib.Assets
             }
         }
 
-        public IEnumerable<Asset> GetAssets()
+        public IEnumerable<Asset> GetAssets(Func<Asset, bool> filter = null)
         {
             lock (_assets)
             {
-                return _assets.Values.ToList();
+                return _assets.Values.Where(a => filter == null || filter(a)).ToList();
             }
         }
 

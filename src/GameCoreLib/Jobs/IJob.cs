@@ -2,7 +2,7 @@ using System;
 
 namespace GalsaNia.GameCoreLib.Jobs
 {
-    public interface IJob
+    public interface IJob : IAsyncOp
     {
         string Name { get; set; }
 

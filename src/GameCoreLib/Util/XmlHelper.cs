@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -85,14 +87,24 @@ namespace GalsaNia.GameCoreLib.Util
             return GetChildNodesOnly(name).FirstOrDefault() ?? CreateChildNode(name);
         }
 
-        public string GetAttribute(string name, string defaultValue)
+        public string GetAttribute(string name, string defaultValue = null)
         {
             return _element.HasAttribute(name) ? _element.GetAttribute(name) : defaultValue;
+        }
+
+        public T GetAttribute<T>(string name, T defaultValue)
+        {
+            return _element.HasAttribute(name) ? (T)Convert.ChangeType(_element.GetAttribute(name), typeof(T), CultureInfo.InvariantCulture) : defaultValue;
         }
 
         public void SetAttribute(string name, string value)
         {
             _element.SetAttribute(name, value);
+        }
+
+        public void SetAttribute<T>(string name, T value)
+        {
+            _element.SetAttribute(name, Convert.ToString(value, CultureInfo.InvariantCulture));
         }
 
         public string GetText()

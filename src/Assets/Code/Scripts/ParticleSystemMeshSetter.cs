@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Vectrosity;
 
 using GalsaNia.GameCoreLib.Util;
 using GalsaNia.BlackMirror.Assets.Code.Scripts;

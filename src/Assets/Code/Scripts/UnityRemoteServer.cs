@@ -9,7 +9,6 @@ using GalsaNia.Animations;
 using GalsaNia.Animations.Config;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.CameraSystem;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Common.Config;
 using GalsaNia.GameCoreLib.Jobs;
 using GalsaNia.GameCoreLib.Messages;
 using GalsaNia.GameCoreLib.Remoting;

@@ -21,7 +21,9 @@ namespace GalsaNia.BlackMirror.Assets.Code.Util
         {
             Development,
             Qa,
-            None
+            None,
+            Version,
+            Editor
         }
 
         private static DebugMode? _currentDebugMode = null;
@@ -181,7 +183,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Util
             if (Application.isEditor) {
                 return 
                     PathUtil.Combine (
-                        Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData), "Unity", "Editor", 
+                        System.Environment.GetFolderPath (System.Environment.SpecialFolder.LocalApplicationData), "Unity", "Editor", 
                               "Editor.log");
             }
 
@@ -202,7 +204,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Util
 
         private static string GetUserDirectory ()
         {
-            return Environment.GetFolderPath (Environment.SpecialFolder.Personal);
+            return System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal);
         }
 
         private static void ReadVersion (out string version, out string build)

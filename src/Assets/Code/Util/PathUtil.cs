@@ -63,7 +63,7 @@ namespace GalsaNia.BlackMirror.Util
 
 		internal static string GetUserPath()
 		{
-			return Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), GAME_NAME );
+			return Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), GAME_NAME );
 		}
 
 		public static void Initialize()

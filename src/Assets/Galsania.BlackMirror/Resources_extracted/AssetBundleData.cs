@@ -111,7 +111,7 @@ namespace GalsaNia.BlackMirror.ResourceSystem {
             return _bundle.LoadAsset<T>(name);
         }
 
-        public IEnumerable<T> GetAssets<T>(Func<T, bool> where) where T : UnityEngine.Object {
+        public IEnumerable<T> GetAssets<T>(Func<T, bool> where = null) where T : UnityEngine.Object {
             foreach (var asset in _assets) {
                 if (!(asset is T)) {
                     continue;

@@ -147,6 +147,10 @@ namespace GalsaNia.BlackMirror.ResourceSystem {
             return false;
         }
 
+        public bool IsSceneLoaded(string name) {
+            return _scenes.ContainsKey(name) && _scenes[name].IsDone;
+        }
+
         public T GetAsset<T>(string packageName, string resourceName) where T : UnityEngine.Object {
             packageName = packageName.ToLower();
             if (!_packages.ContainsKey(packageName)) {

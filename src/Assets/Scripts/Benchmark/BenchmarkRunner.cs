@@ -1,6 +1,5 @@
 using GalsaNia.BlackMirror.Assets.Code.Scripts;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.CameraSystem;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Components;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Jobs;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Scenes;
@@ -253,7 +252,7 @@ namespace Assets.Code.Scripts.Benchmark {
 					_writer.PopContext();
 				}
 				Debug.Log("BENCHMARK Clearing scene");
-				SceneManager.LoadScene("empty");
+				UnityEngine.SceneManagement.SceneManager.LoadScene("empty");
 				Debug.Log("BENCHMARK release scene "
 						  + AssetComponentUtility.GetAssetId(locationContext));
 				_resourceManager.ReleaseScene(

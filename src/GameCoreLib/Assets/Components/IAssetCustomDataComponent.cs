@@ -2,9 +2,9 @@ namespace GalsaNia.GameCoreLib.Assets.Components
 {
     public interface IAssetCustomDataComponent : IAssetComponent
     {
-        void SetData(string key, string value);
+        void SetData<T>(string key, T value);
 
-        string GetData(string key);
+        T GetData<T>(string key, T defaultValue);
 
         bool HasData(string key);
 

@@ -1,5 +1,7 @@
 namespace GalsaNia.GameCoreLib.Assets.Components
 {
     public interface ICompanionComponent : IAssetComponent
-    {    }
+    {
+        bool IsCompanion { get; }
+    }
 }

@@ -10,5 +10,7 @@ namespace GalsaNia.GameCoreLib.Assets.Components
         float GetInteractionDuration(string mode);
 
         AssetRef<ITextComponent> GetInteractionText(string mode);
+
+        bool HasInteractions();
     }
 }

@@ -24,5 +24,10 @@ namespace GalsaNia.GameCoreLib.Assets.Components
         {
             return GetRef<ITextComponent>("Interaction." + mode + ".Text");
         }
+
+        public bool HasInteractions()
+        {
+            return GetList("Interactions").Count > 0;
+        }
     }
 }

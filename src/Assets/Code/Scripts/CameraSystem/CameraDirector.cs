@@ -83,7 +83,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CameraSystem
             {
                 return;
             }
-            if (Application.isEditor && FocusOverride != null)
+            if (UnityEngine.Application.isEditor && FocusOverride != null)
             {
                 var focusPos = FocusOverride.transform.position;
                 NavMeshHit hit;

@@ -188,7 +188,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
 
 		public InputMapper()
 		{
-			if (Application.isConsolePlatform || GameRoot.IsKioskMode())
+			if (UnityEngine.Application.isConsolePlatform || GameRoot.IsKioskMode())
 			{
 				LastUsedInputType = InputType.Controller;
 			}

@@ -38,13 +38,13 @@ Screenshots are placed in ""<user documents>/Black Mirror/BlackMirrorrScreenshot
         public override void Update()
         {
             base.Update();
-            if (Input.GetKeyDown(KeyCode.F1))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.F1))
                 CaptureScreenshot(1);
-            else if (Input.GetKeyDown(KeyCode.F2))
+            else if (UnityEngine.Input.GetKeyDown(KeyCode.F2))
                 CaptureScreenshot(2);
-            else if (Input.GetKeyDown(KeyCode.F3))
+            else if (UnityEngine.Input.GetKeyDown(KeyCode.F3))
                 CaptureScreenshot(3);
-            else if (Input.GetKeyDown(KeyCode.F4))
+            else if (UnityEngine.Input.GetKeyDown(KeyCode.F4))
                 CaptureScreenshot(4);
         }
 

@@ -47,15 +47,15 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Showroom
         {
             _modules.ForEach(m => m.Update());
 
-            if (Input.GetKeyDown(KeyCode.PageUp))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.PageUp))
             {
                 SelectNextObject();
             }
-            if (Input.GetKeyDown(KeyCode.PageDown))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.PageDown))
             {
                 SelectPreviousObject();
             }
-            if (Input.GetKeyDown(KeyCode.Delete))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Delete))
             {
                 RemoveCurrentObject();
             }

@@ -11,7 +11,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util
 {
     public static class GameObjectUtil
     {
-        public static void SetComponentsRecursive(Transform parent, bool status, Transform[] ignoreTransforms = null)
+        public static void SetComponentsRecursive(this Transform parent, bool status, Transform[] ignoreTransforms = null)
         {
             for (int i = 0; i < parent.childCount; i++)
             {
@@ -92,7 +92,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util
             return null;
         }
 
-        public static Transform GetByName(Transform transform, string name, bool allowPostfix = false)
+        public static Transform GetByName(this Transform transform, string name, bool allowPostfix = false)
         {
             if (allowPostfix)
             {

@@ -4,9 +4,9 @@ using UnityEngine;
 
 namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util
 {
-    public class ResourceUtil
+    public static class ResourceUtil
     {
-        public static ResourceType GetResourceType(Object asset)
+        public static ResourceType GetResourceType(this Object asset)
         {
             if (asset is Texture) return ResourceType.Textures;
             if (asset is Mesh) return ResourceType.Meshes;

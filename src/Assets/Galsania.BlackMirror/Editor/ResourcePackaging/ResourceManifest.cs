@@ -118,7 +118,7 @@ namespace GalsaNia.BlackMirror.ResourceSystem {
             public int MaxAllowed;
         }
 
-        public enum BudgetUsage { Scene, Spawn }
+        public enum BudgetUsage { Scene, Spawn, Type }
 
         public enum ResourceType { Textures, Meshes, Animations, Sounds, Shader, Other }
 

@@ -1,6 +1,5 @@
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
 using GalsaNia.GameCoreLib;
-using GalsaNia.GameCoreLib.Assets.Referencing;
 using GalsaNia.GameCoreLib.Messages;
 using GalsaNia.GameCoreLib.Attributes;
 

@@ -7,7 +7,6 @@ using GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Scenes;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Assets.Components;
-using GalsaNia.GameCoreLib.Assets.Messages;
 using GalsaNia.GameCoreLib.Attributes;
 using GalsaNia.GameCoreLib.GameComponents;
 using GalsaNia.GameCoreLib.Messages;

@@ -89,7 +89,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI
             RectTransform.anchorMax = anchor;
         }
 
-        public InteractionListElement AddInteractionListElement(IInputLayer layer, InputAction action, string command, string locaKey, float pressDuration)
+        public InteractionListElement AddInteractionListElement(IInputLayer layer, InputAction action, string command, string locaKey, float pressDuration = 0f)
         {
             var element = Create(layer, action, command, locaKey, pressDuration);
             _elements.Add(element);

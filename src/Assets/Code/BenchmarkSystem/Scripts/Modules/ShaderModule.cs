@@ -85,7 +85,7 @@ namespace Assets.Code.Scripts.Benchmark
             }
 
 
-            var writer = GetCsvWriter<ShaderInfo>(sheedNumber:-1);
+            var writer = GetCsvWriter<ShaderInfo>(depth:-1);
             foreach (var i in shaderMetas.OrderByDescending(m => m.size))
             {
                 writer.WriteField(ShaderInfo.Name, i.name);

@@ -31,7 +31,7 @@ namespace Assets.Code.Scripts.Benchmark
 
         public override IEnumerator Run(ActivationType type)
         {
-            var writer = GetCsvWriter<SystemSpecs>(sheedNumber: 0, overwrite: false);
+            var writer = GetCsvWriter<SystemSpecs>(depth: 0, hidden: false);
 
             var resolution = Screen.currentResolution;
 

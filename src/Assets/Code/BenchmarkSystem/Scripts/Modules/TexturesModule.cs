@@ -71,7 +71,7 @@ namespace Assets.Code.Scripts.Benchmark
                 list.Add(meta);
             }
 
-            var writer = GetCsvWriter<TextureInfo>(sheedNumber:-1);
+            var writer = GetCsvWriter<TextureInfo>(depth:-1);
             foreach (var i in list.OrderByDescending(m => m.size))
             {
                 writer.WriteField(TextureInfo.Name, i.name);

@@ -12,7 +12,7 @@ using GalsaNia.GameCoreLib.Messages;
 using GalsaNia.GameCoreLib.Util;
 using UnityEngine;
 
-namespace GalsaNia.BlackMirror.Assets.Code.Scripts
+namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Application
 {
     [InstantiateOnLoad]
     public class UnityLocalizationService : DefaultLocalizationService, ILanguageProvider

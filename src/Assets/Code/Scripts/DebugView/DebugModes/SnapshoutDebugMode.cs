@@ -1,5 +1,4 @@
 using Assets.Code.Scripts.DebugView;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.AssetClasses.Game.Boards;
 using GalsaNia.GameCoreLib.Assets;
 using GalsaNia.GameCoreLib.Assets.Components;
 using GalsaNia.GameCoreLib.GameComponents;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Scenes;
 using GalsaNia.GameCoreLib.Messages;
-using GalsaNia.GameCoreLib.UnityWrapper;
 using GalsaNia.GameCoreLib.Util;
 using UnityEngine;
 using UnityEngine.AI;

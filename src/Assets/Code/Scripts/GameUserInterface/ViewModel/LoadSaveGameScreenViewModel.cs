@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Application.StateChart;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI;
@@ -9,7 +8,6 @@ using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Util;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.GameComponents;
-using GalsaNia.Persistence;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -141,7 +139,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
                 return;
 
             _confirmDeleteSavegameNotification = new Notification(
-                Notification.Priority.Confirm,
+                50,
                 new List<NotificationResult>()
                 { 
                     new NotificationResult(InputAction.UICancel, "ui_cancel", "Cancel", DeleteSavegameHandler),

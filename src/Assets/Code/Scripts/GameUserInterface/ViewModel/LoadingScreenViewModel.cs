@@ -1,9 +1,7 @@
 using System.Collections;
-using GalsaNia.AssemblyDP;
 using GalsaNia.Audio;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Localization;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Util;

@@ -11,7 +11,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Showroom
             Yellow,
             Red,
             Green,
-            Gray
+            Gray,
+            Disabled
         }
 
         public abstract string Name { get; }
@@ -73,6 +74,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Showroom
                 case FontColor.Green:
                     fontStyle.normal.textColor = Color.green;
                     break;
+                case FontColor.Disabled:
                 case FontColor.Gray:
                     fontStyle.normal.textColor = Color.gray;
                     break;

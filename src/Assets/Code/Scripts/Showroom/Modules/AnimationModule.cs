@@ -3,7 +3,7 @@ using System.Linq;
 using GalsaNia.Animations;
 using GalsaNia.Animations.Config;
 using GalsaNia.BlackMirror.ResourceSystem;
-using GalsaNia.BlackMirror.ResourceSystem.ResourceManifest;
+using static GalsaNia.BlackMirror.ResourceSystem.ResourceManifest;
 
 namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Showroom
 {

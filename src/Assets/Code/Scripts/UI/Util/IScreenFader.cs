@@ -6,8 +6,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Util {
 
 	public interface IScreenFader {
 
-		void FadeToColor(Color targetColor, float fadeTime, bool ignoreTimeScale, ScreenFadeCallback callback);
-		void FadeToClear(float fadeTime, bool ignoreTimeScale, ScreenFadeCallback callback);
+		void FadeToColor(Color targetColor, float fadeTime, bool ignoreTimeScale, ScreenFadeCallback callback = null);
+		void FadeToClear(float fadeTime, bool ignoreTimeScale = false, ScreenFadeCallback callback = null);
 	}
 
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Layers;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
 using GalsaNia.Audio;

@@ -1,5 +1,4 @@
 using GalsaNia.Audio;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Layers;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
 using GalsaNia.GameCoreLib;
 

@@ -1,6 +1,5 @@
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.ViewElements;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.JigsawPuzzle;
 using GalsaNia.Audio;
 using GalsaNia.GameCoreLib;

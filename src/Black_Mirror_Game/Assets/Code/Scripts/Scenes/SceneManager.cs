@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.CameraSystem;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Cutscenes;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Jobs;
 using GalsaNia.BlackMirror.ResourceSystem;
 using GalsaNia.Animations;
@@ -136,7 +135,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Scenes
 		    _targetedContexts.AddContext(context);
 			if (string.IsNullOrEmpty(_currentChangeTag) && !string.IsNullOrEmpty(tag)) _currentChangeTag = tag;
 
-            if (IsMainSceneChangeRequired && Application.isConsolePlatform)
+            if (IsMainSceneChangeRequired && UnityEngine.Application.isConsolePlatform)
             {
                 ServiceLocator.GetService<IMessageBus>().Publish(new GameCoreLib.Messages.ShowLoadingIndicatorMessage(_currentJob, this));
             }
@@ -159,19 +158,19 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Scenes
 		{
 		    if (!IsMainSceneChangeRequired) yield break;
 		    
-			if (Application.platform == RuntimePlatform.XboxOne)
+			if (UnityEngine.Application.platform == RuntimePlatform.XboxOne)
 			{
 				yield break;
 			}
 			yield return null;
 			if (enabled)
 			{
-				Application.backgroundLoadingPriority = ThreadPriority.High;
+				UnityEngine.Application.backgroundLoadingPriority = ThreadPriority.High;
 				QualitySettings.asyncUploadTimeSlice = 33;
 			}
 			else
 			{
-				Application.backgroundLoadingPriority = ThreadPriority.Normal;
+				UnityEngine.Application.backgroundLoadingPriority = ThreadPriority.Normal;
 				QualitySettings.asyncUploadTimeSlice = 2;
 			}
 			

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.ResourceManagement;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Utils;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Assets;
 using GalsaNia.GameCoreLib.Assets.Components;
@@ -10,7 +8,6 @@ using GalsaNia.GameCoreLib.GameComponents;
 using GalsaNia.GameCoreLib.Jobs;
 using GalsaNia.GameCoreLib.Messages;
 using GalsaNia.GameCoreLib.Sequence.Actions;
-using GalsaNia.GameCoreLib.Serializing;
 using UnityEngine;
 using Component = UnityEngine.Component;
 using Debug = UnityEngine.Debug;

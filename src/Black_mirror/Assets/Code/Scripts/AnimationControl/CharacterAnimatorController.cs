@@ -4,16 +4,12 @@ using GalsaNia.BlackMirror.Assets.Code.Scripts.AnimationSystem.Events;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Messages;
 using GalsaNia.GameCoreLib.Sequence.Enums;
-using GalsaNia.StateMachine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using RootMotion.FinalIK;
-using GalsaNia.GameCoreLib.Events;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Game;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Player;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Util;
 
 namespace GalsaNia.BlackMirror.Assets.Code.Scripts.AnimationControl

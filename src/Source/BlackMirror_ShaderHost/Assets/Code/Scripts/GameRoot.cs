@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GameCore;
 using GalsaNia.Animations;
 using GalsaNia.Animations.Entities;
 using GalsaNia.Audio;
-using GalsaNia.BlackMirror.ActorInfo;
 using GalsaNia.BlackMirror.Assets.Code.Assets;
 using GalsaNia.BlackMirror.Assets.Code.Scripts;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.AnimationSystem.Events;
@@ -29,7 +27,6 @@ using GalsaNia.BlackMirror.Util;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Assets;
 using GalsaNia.GameCoreLib.GameComponents;
-using GalsaNia.GameCoreLib.Localization;
 using GalsaNia.GameCoreLib.Remoting;
 using GalsaNia.GameCoreLib.Views;
 using UnityEngine;
@@ -67,7 +64,7 @@ namespace GalsaNia.BlackMirror
             {
                 Debug.Log("Creating GameRoot ...");
 
-                string[] cmd = Environment.GetCommandLineArgs();
+                string[] cmd = System.Environment.GetCommandLineArgs();
                 Debug.Log("CommandLineArguments: " + string.Join(",", cmd));
 
                 if (cmd.Any(a => a == "-kiosk"))

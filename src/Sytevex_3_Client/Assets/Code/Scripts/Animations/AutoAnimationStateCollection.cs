@@ -159,7 +159,7 @@ namespace GalsaNia.Animations
             {
                 if (animation.TargetState == null) continue;
 
-                if (closed.Exists(node => node.State == animation.TargetState)) continue;
+                if (closed.Exists(n => n.State == animation.TargetState)) continue;
 
                 var newCost = currentNode.Cost + 1.0;
                 

@@ -221,7 +221,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util
         /// <param name="parentId">unique ID of the parent state, empty if root state</param>
         /// <param name="isDefaultState">whether this state is the default state in its parent</param>
         /// <returns></returns>
-        public State AddState(string id, string parentId = null, bool isDefaultState = false)
+        public State AddState(string id, string parentId = null, bool isDefault = false)
         {
             if (string.IsNullOrEmpty(id))
             {
@@ -232,7 +232,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util
             if (string.IsNullOrEmpty(parentId))
             {
                 // no parent provided, create a state without parents
-                newState = new State(id, null, isDefaultState);
+                newState = new State(id, null, isDefault);
                 rootStates.Add(newState);
             }
             else
@@ -245,7 +245,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util
                 }
 
                 // create state with parent
-                newState = new State(id,states[parentId], isDefaultState);
+                newState = new State(id,states[parentId], isDefault);
             }
 
             // add state to states dictionary

@@ -1,3 +1,4 @@
+using GalsaNia.BlackMirror.Assets.Code.Scripts.Util;
 using UnityEngine;
 
 namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Vision

@@ -118,7 +118,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets
                 SceneObjectIdentifier stageSoi = map.GetAssetRepresentation(Stage.ScenePositionId);
                 if (stageSoi != null)
                 {
-                    _anchor = new WorldToScreenAnchor(UserInterfaceManager.FindUICanvas(), UserInterfaceManager.FindUICamera(),
+                    _anchor = new WorldToScreenAnchor(UserInterfaceManager.FindUICanvas("UIScreenCanvas"), UserInterfaceManager.FindUICamera("UIScreenCamera"),
                         stageSoi.GetPositionByUsage(SceneObjectIdentifier.PositionUsage.InteractionPoint));
                 }
                 else

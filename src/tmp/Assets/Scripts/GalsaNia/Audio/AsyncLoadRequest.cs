@@ -74,7 +74,7 @@ namespace GalsaNia.Audio
 		private readonly ResourceRequest _request;
 		private readonly Action<T>[] _callbacks;
 
-		public AsyncResourceLoadRequest(ResourceRequest request, Action<T>[] callbacks)
+		public AsyncResourceLoadRequest(ResourceRequest request, params Action<T>[] callbacks)
 		{
 			_request = request;
 			_callbacks = callbacks;

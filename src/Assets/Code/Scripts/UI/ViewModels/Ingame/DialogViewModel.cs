@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Generic;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets;
 using GalsaNia.Audio;

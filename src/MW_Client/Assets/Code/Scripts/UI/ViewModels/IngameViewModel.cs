@@ -4,7 +4,6 @@ using GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl.Movement;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Picking;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Player;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Assets.Components;
 using GalsaNia.GameCoreLib.GameComponents;

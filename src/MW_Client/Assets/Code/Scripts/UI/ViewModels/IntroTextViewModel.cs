@@ -1,6 +1,5 @@
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Messages;
-using GalsaNia.GameCoreLib.UI;
 using UnityEngine.UI;
 
 namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels

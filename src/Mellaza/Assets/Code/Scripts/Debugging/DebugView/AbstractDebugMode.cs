@@ -6,7 +6,7 @@ namespace Assets.Code.Scripts.DebugView
     {
         protected enum FontColor
         {
-            Normal, Black, Yellow, Red, Green, Gray
+            Normal, Black, Yellow, Red, Green, Gray, Magenta, Orange
         }
 
         protected bool _active;
@@ -82,12 +82,12 @@ namespace Assets.Code.Scripts.DebugView
             return _bgStyle;
         }
 
-        protected GUIStyle CreateFontStyle(int fontSize, FontStyle style = FontStyle.Normal, FontColor color = FontColor.Normal, TextAnchor alignment = TextAnchor.MiddleLeft)
+        protected GUIStyle CreateFontStyle(int fontSize, FontStyle fontStyle = FontStyle.Normal, FontColor color = FontColor.Normal, TextAnchor anchor = TextAnchor.MiddleLeft)
         {
             GUIStyle lb = new GUIStyle();
             lb.fontSize = fontSize;
-            lb.fontStyle = style;
-            lb.alignment = alignment;
+            lb.fontStyle = fontStyle;
+            lb.alignment = anchor;
 
             switch (color)
             {
@@ -105,6 +105,12 @@ namespace Assets.Code.Scripts.DebugView
                     break;
                 case FontColor.Gray:
                     lb.normal.textColor = Color.gray;
+                    break;
+                case FontColor.Magenta:
+                    lb.normal.textColor = Color.magenta;
+                    break;
+                case FontColor.Orange:
+                    lb.normal.textColor = new Color(1f, 0.5f, 0f);
                     break;                
                 default:
                     lb.normal.textColor = Color.white;

@@ -1,5 +1,4 @@
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Debugging;
-using GalsaNia.BlackMirror.Assets.Code.ResourceLoading;
 using GalsaNia.BlackMirror.Assets.Code.Util;
 using UnityEngine;
 using GalsaNia.GameCoreLib;
@@ -15,7 +14,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Debugging.Snapshots
 
         public void Update()
         {
-            if(Input.GetKeyDown(KeyCode.F12) || Input.GetKeyDown(KeyCode.F9))
+            if(UnityEngine.Input.GetKeyDown(KeyCode.F12) || UnityEngine.Input.GetKeyDown(KeyCode.F9))
             {
                 _currentSnapshotToken = DebugUtil.CreateSnapshot();
                 ServiceLocator.Instance.GetService<ITimeScaleManager>().Pause(PauseCause.Snapshot);

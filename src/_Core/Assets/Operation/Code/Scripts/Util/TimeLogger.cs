@@ -56,7 +56,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util
             Debug.Log("[TimeLog] " + line);
             try
             {
-                using (StreamWriter sw = File.AppendText(Path.Combine(Application.dataPath, "time.log")))
+                using (StreamWriter sw = File.AppendText(Path.Combine(UnityEngine.Application.dataPath, "time.log")))
                 {
                     sw.WriteLine(line);
                     sw.Close();

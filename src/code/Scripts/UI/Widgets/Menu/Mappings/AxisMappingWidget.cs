@@ -1,4 +1,5 @@
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input;
+using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels;
 using System;
 using System.Collections.Generic;

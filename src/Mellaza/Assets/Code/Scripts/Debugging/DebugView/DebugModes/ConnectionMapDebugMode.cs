@@ -66,7 +66,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Debugging.DebugView.DebugMode
 
         private void PrintRequiredPackages( IContextResourceMapping mapping, IResourcePackageManager manager, IContextProvider location, IContextProvider chapter )
         {
-            if (Application.isEditor)
+            if (UnityEngine.Application.isEditor)
             {
                 return;
             }

@@ -40,7 +40,7 @@ namespace GalsaNia.Animations
             var package = manifest.GetPackageByName(animation.Source.PackageName);
             var budget = manifest.GetBudgetByName(package.BudgetName);
             
-            if(budget.Usage == ResourceManifest.UsageType.Type)
+            if(budget.Usage == ResourceManifest.BudgetUsage.Type)
             {
                 int entityId = animation.Properties.GetProperty("Owner", 0);
                 Entity entity = _entityDatabase.GetEntityById(entityId);

@@ -5,7 +5,6 @@ using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.GameComponents;
 using GalsaNia.GameCoreLib.Assets.Components;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Loading;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
 using GalsaNia.Audio;
 

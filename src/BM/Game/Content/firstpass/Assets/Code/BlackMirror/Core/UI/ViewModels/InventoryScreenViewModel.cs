@@ -5,7 +5,6 @@ using GalsaNia.Audio;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ScreenStateMachine;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Util;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets;
 using GalsaNia.BlackMirror.ResourceSystem;
@@ -371,7 +370,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
             base.OnShowStarted ();
             ServiceLocator.GetService<IMenuHeader>().SetMenuHeaderType(HeaderType.Inventory);
 
-            VRManager.OnOpenUI (false);
+            VRManager.OnOpenUI (false, true);
             
             if (VRManager.VREnabled)
             {

@@ -1,6 +1,5 @@
 using GalsaNia.Audio;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ScreenStateMachine;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Messages;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
+using GalsaNia.GameCoreLib.Assets.Components;
 
-namespace GalsaNia.GameCoreLib.Assets.Components
+namespace GalsaNia.GameCoreLib
 {
     public interface ISequenceComponent : IAssetComponent
     {

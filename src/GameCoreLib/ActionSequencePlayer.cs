@@ -10,7 +10,7 @@ using GalsaNia.GameCoreLib.Sequence;
 using GalsaNia.GameCoreLib.Sequence.Actions;
 using GalsaNia.GameCoreLib.Util;
 
-namespace GalsaNia.GameCoreLib.GameComponents
+namespace GalsaNia.GameCoreLib
 {
     // Plays sequences, advancing them every frame. Main sequences play one at a time: a new one aborts the playing
     // main sequence if that is interuptible, and waits for its end otherwise. Other sequences play alongside.
