@@ -105,6 +105,10 @@ namespace UnityEngine
             {
                 Console.Out.WriteLine(condition);
             }
+            else if (type == LogType.Exception)
+            {
+                Console.Error.WriteLine(stackTrace);
+            }
             else
             {
                 Console.Error.WriteLine(type + ": " + condition);

@@ -68,7 +68,7 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? string.Empty, LogType.Exception);
+            Application.Log(exception.GetType().Name + ": " + exception.Message, exception.ToString(), LogType.Exception);
         }
 
         public static void LogException(Exception exception, Object context)
