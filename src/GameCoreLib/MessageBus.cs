@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GalsaNia.GameCoreLib.Jobs;
 
 namespace GalsaNia.GameCoreLib
 {
     public class MessageBus : IMessageBus, IRemoteMessageBus
     {
         private readonly List<Subscription> _subscriptions = new List<Subscription>();
+        private readonly IJobSystem _jobs;
 
         private class Subscription
         {
@@ -15,6 +17,11 @@ namespace GalsaNia.GameCoreLib
             public Delegate Handler;
             public Func<object, bool> Accepts;
             public Action<object> Deliver;
+        }
+
+        public MessageBus(IJobSystem jobs)
+        {
+            _jobs = jobs;
         }
 
         public Guid Subscribe<T>(Action<T> handler)
@@ -82,9 +89,10 @@ namespace GalsaNia.GameCoreLib
             }
         }
 
+        // A remote message arrives on the server's thread; the game's subscribers get it on the main thread.
         public void RecieveRemoteMessage(IMessage message)
         {
-            Publish(message);
+            _jobs.RunInMainThread(() => Publish(message));
         }
     }
 }

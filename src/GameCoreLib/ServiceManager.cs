@@ -56,6 +56,18 @@ namespace GalsaNia.GameCoreLib
             }
         }
 
+        internal void StopServers()
+        {
+            lock (_servers)
+            {
+                foreach (var server in _servers)
+                {
+                    server.Stop();
+                }
+                _servers.Clear();
+            }
+        }
+
         public void RegisterRemoteServer<TInterface, TImplementation>(string name, string host, int port) where TImplementation : TInterface
         {
             RegisterInstance(name, RemoteProxy.Create<TInterface>(host, port));

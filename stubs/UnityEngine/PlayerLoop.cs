@@ -98,6 +98,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             SceneManagement.SceneManager.Reset();
+            AssetBundle.Reset();
         }
 
         internal static void Register(GameObject go)

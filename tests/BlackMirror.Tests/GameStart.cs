@@ -37,10 +37,10 @@ namespace BlackMirror.Tests
                 }
             }
             Log.Clear();
-            Application.logMessageReceived -= OnLog;
-            Application.logMessageReceived += OnLog;
-            Application.dataPath = Path.Combine(DataFolder, "BlackMirror_Data");
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N"));
+            UnityEngine.Application.logMessageReceived -= OnLog;
+            UnityEngine.Application.logMessageReceived += OnLog;
+            UnityEngine.Application.dataPath = Path.Combine(DataFolder, "BlackMirror_Data");
+            UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N"));
             GameRoot.Main();
         }
 

@@ -28,6 +28,11 @@ namespace GalsaNia.GameCoreLib.Remoting
             thread.Start();
         }
 
+        internal void Stop()
+        {
+            _listener.Stop();
+        }
+
         private void Listen()
         {
             while (true)
@@ -39,6 +44,11 @@ namespace GalsaNia.GameCoreLib.Remoting
                 }
                 catch (SocketException)
                 {
+                    return;
+                }
+                catch (InvalidOperationException)
+                {
+                    // stopped between two clients
                     return;
                 }
                 var thread = new Thread(() => Serve(client));

@@ -41,6 +41,12 @@ namespace UnityEngine
             return bundle;
         }
 
+        // A fresh start of the player has no bundle loaded; for the tests.
+        internal static void Reset()
+        {
+            _loaded.Clear();
+        }
+
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
             return new AssetBundleCreateRequest(path);
