@@ -28,6 +28,12 @@ namespace BlackMirror.Tests
 
         public static void Start()
         {
+            Start(DataFolder, Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N")));
+        }
+
+        // Starts on the given data folder, keeping the user's storage in the given folder (the same one for a restart).
+        public static void Start(string dataFolder, string userFolder)
+        {
             PlayerLoop.Reset();
             foreach (var field in typeof(GameRoot).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
             {
@@ -39,8 +45,8 @@ namespace BlackMirror.Tests
             Log.Clear();
             UnityEngine.Application.logMessageReceived -= OnLog;
             UnityEngine.Application.logMessageReceived += OnLog;
-            UnityEngine.Application.dataPath = Path.Combine(DataFolder, "BlackMirror_Data");
-            UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N"));
+            UnityEngine.Application.dataPath = Path.Combine(dataFolder, "BlackMirror_Data");
+            UnityEngine.Application.persistentDataPath = userFolder;
             GameRoot.Main();
         }
 

@@ -105,7 +105,6 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Application
             {
                 DisableVolumetricsTransparency();
             }
-            _terrainDefaults.Clear();
 
             UpdateCameras();
             UpdateTerrain();

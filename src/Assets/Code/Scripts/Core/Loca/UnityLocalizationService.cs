@@ -61,8 +61,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Application
                         {
                             info.ShortName = dir.Name;
                             _langTable["settings_value_" + info.ShortName] = info.Name;
+                            _languages.Add(info);
                         }
-                        _languages.Add(info);
                     }
                     catch (Exception)
                     {
@@ -70,7 +70,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Application
                 }
             }
 
-            _defaultLanguage = _languages.First(l => l.SystemLanguage == SystemLanguage.English);
+            _defaultLanguage = _languages.FirstOrDefault(l => l.SystemLanguage == SystemLanguage.English);
 
             if (_defaultLanguage == null)
             {
