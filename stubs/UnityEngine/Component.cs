@@ -178,6 +178,11 @@ namespace UnityEngine
             _gameObject.BroadcastMessage(methodName, parameter);
         }
 
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            _gameObject.BroadcastMessage(methodName, null, options);
+        }
+
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
             _gameObject.BroadcastMessage(methodName, parameter, options);

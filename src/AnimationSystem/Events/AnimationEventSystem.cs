@@ -90,6 +90,10 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.AnimationSystem.Events
                 if (!_trackedAnimations.ContainsKey(animationId))
                 {
                     RegisterAnimationForEvents(animationId);
+                    if (!_trackedAnimations.ContainsKey(animationId))
+                    {
+                        return;
+                    }
                 }
 
                 var normalizedTime = info.normalizedTime % 1;

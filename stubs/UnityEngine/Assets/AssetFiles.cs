@@ -13,6 +13,8 @@ namespace UnityEngine
         private static readonly string[] TextExtensions = { ".txt", ".xml", ".json", ".csv", ".bytes", ".manifest", ".html", ".htm", ".yaml" };
         private static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg" };
         private const string AudioExtension = ".wav";
+        // An animation clip: JSON of its length in seconds, {"length":1.5}; its curves are not carried here.
+        private const string AnimationExtension = ".anim";
         // A ScriptableObject asset: JSON of its serialized fields, with "m_Script" naming its class, as Unity's .asset files name it.
         private const string ScriptableObjectExtension = ".asset";
         private const string SceneExtension = ".unity";
@@ -22,7 +24,7 @@ namespace UnityEngine
         {
             var extension = Extension(file);
             return TextExtensions.Contains(extension) || ImageExtensions.Contains(extension)
-                || extension == AudioExtension || extension == ScriptableObjectExtension;
+                || extension == AudioExtension || extension == AnimationExtension || extension == ScriptableObjectExtension;
         }
 
         public static bool IsScene(string file)
@@ -89,6 +91,10 @@ namespace UnityEngine
             {
                 asset = AudioClip.LoadWav(name, bytes);
             }
+            else if (extension == AnimationExtension)
+            {
+                asset = LoadAnimationClip(file, File.ReadAllText(file));
+            }
             else if (extension == ScriptableObjectExtension)
             {
                 asset = LoadScriptableObject(file, File.ReadAllText(file));
@@ -98,6 +104,30 @@ namespace UnityEngine
                 asset.name = name;
             }
             return asset;
+        }
+
+        private static AnimationClip LoadAnimationClip(string file, string json)
+        {
+            try
+            {
+                using (var document = JsonDocument.Parse(json))
+                {
+                    JsonElement length;
+                    if (document.RootElement.ValueKind == JsonValueKind.Object
+                        && document.RootElement.TryGetProperty("length", out length)
+                        && length.ValueKind == JsonValueKind.Number)
+                    {
+                        return new AnimationClip(Path.GetFileNameWithoutExtension(file), (float)length.GetDouble());
+                    }
+                }
+            }
+            catch (JsonException e)
+            {
+                Debug.LogError("JSON parse error in '" + file + "': " + e.Message);
+                return null;
+            }
+            Debug.LogError("The animation clip '" + file + "' has no length.");
+            return null;
         }
 
         private static ScriptableObject LoadScriptableObject(string file, string json)

@@ -153,7 +153,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts
             }
 
             _persistance = new SceneObjectPersistance(this);
-            SendMessage("SceneObjectIdentifierInitialized", SendMessageOptions.DontRequireReceiver);
+            BroadcastMessage("SceneObjectIdentifierInitialized", SendMessageOptions.DontRequireReceiver);
         }
 
         private IEnumerable<SceneObjectIdentifier> GetAttachedObjects()

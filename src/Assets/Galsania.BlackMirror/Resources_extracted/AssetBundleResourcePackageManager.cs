@@ -96,7 +96,7 @@ namespace GalsaNia.BlackMirror.ResourceSystem {
             name = name.ToLower();
             if (!_packages.ContainsKey(name)) {
                 var fileName = GetBundleFileName(name);
-                if (File.Exists(fileName)) {
+                if (File.Exists(fileName) || Directory.Exists(fileName)) {
                     var data = _jobs.CreateJob<AssetBundleData>("[AB] " + name);
                     if (_manifest != null) {
                         data.Package = _manifest.GetPackageByName(name);

@@ -653,8 +653,6 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl
 
         public void MoveTo( Vector3 point, Quaternion direction, MovementCompleteCallback callback, bool allowLeaveNavMesh = false, string movementTag = null, bool persistant = true )
         {
-            _currentTag = movementTag;
-
             Path path = FindPath( point, allowLeaveNavMesh );
             if ( path == null )
             {
@@ -690,6 +688,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl
             }
 
             SetCallback( callback );
+            _currentTag = movementTag;
             if ( _activeMovementController != null )
             {
                 _activeMovementController.Abort();

@@ -145,7 +145,6 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.GameComponents.Companion
         public override void Deactivate()
         {
             base.Deactivate();
-            _movementCtrl.ClearMaxSpeedOverride(CharacterMovementController.OverridePriority.Sequence);
         }
 
         private Transform _source;

@@ -481,7 +481,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.AnimationControl
 				var variantCount = variants.Count();
 				if (variantCount > 0)
 				{
-					var random = UnityEngine.Random.Range(0, variantCount - 1);
+					var random = UnityEngine.Random.Range(0, variantCount);
 					var variant = variants.ElementAt(random);
 					if (variant != "default_idle")
 					{
@@ -532,7 +532,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.AnimationControl
 			{
 				//we can not begin a clip without data attached
 				Debug.LogWarning(anim.Config.Name + " doesnt have a clip!");
-				AbortCurrentAnimation();
+				anim.Abort();
 				return;
 			}
 

@@ -73,7 +73,7 @@ namespace GalsaNia.Animations
         /// </summary>
         internal AutoAnimationStateItem GetStateContainingAnimation(string name)
         {
-            return _states.Values.FirstOrDefault(state => state.HasAnimation(name)) ?? throw new Exception("The Animation '" + name + "' is not defined by any AutoAnimationState!");
+            return _states.Values.FirstOrDefault(state => state.HasAnimation(name));
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace GalsaNia.Animations
         /// </summary>
         internal AutoAnimationAnimConfig GetAnimation(string name)
         {
-            return _states.Values.FirstOrDefault(state => state.HasAnimation(name))?.GetAnimation(name) ?? throw new Exception("The Animation '" + name + "' is unknown by the AutoAnimationController!");
+            return _states.Values.FirstOrDefault(state => state.HasAnimation(name))?.GetAnimation(name);
         }
 
         /// <summary>

@@ -157,6 +157,7 @@ namespace GalsaNia.Animations
         public void ClearConfigs()
         {
             _slaveAnimations.Clear();
+            configs.Clear();
             
             var bus = ServiceLocator.GetService<IMessageBus>();
             bus.UnsubscribeAll(this);
@@ -217,7 +218,7 @@ namespace GalsaNia.Animations
                             bus.Subscribe<AnimationStartedMessage>(OnMasterAnimationStarted, msg => _slaveAnimations.ContainsKey(msg.AnimationId));
                         }
                             
-                        _slaveAnimations.Add(masterAnimationId, anim_.Name);
+                        _slaveAnimations[masterAnimationId] = anim_.Name;
                     }
                     catch(FormatException)
                     {
