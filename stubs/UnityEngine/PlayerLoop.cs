@@ -97,6 +97,7 @@ namespace UnityEngine
             OnGUI = null;
             Time.Reset();
             Input.Reset();
+            AudioSettings.Reset();
             SceneManagement.SceneManager.Reset();
             AssetBundle.Reset();
         }

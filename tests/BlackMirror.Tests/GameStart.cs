@@ -28,11 +28,22 @@ namespace BlackMirror.Tests
 
         public static void Start()
         {
-            Start(DataFolder, Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N")));
+            Start(DataFolder, NewUserFolder(), null);
         }
 
         // Starts on the given data folder, keeping the user's storage in the given folder (the same one for a restart).
         public static void Start(string dataFolder, string userFolder)
+        {
+            Start(dataFolder, userFolder, null);
+        }
+
+        public static void Start(string dataFolder, Action prepare)
+        {
+            Start(dataFolder, NewUserFolder(), prepare);
+        }
+
+        // prepare runs on the reset engine before GameRoot.Main, for the engine content a test hands over.
+        public static void Start(string dataFolder, string userFolder, Action prepare)
         {
             PlayerLoop.Reset();
             foreach (var field in typeof(GameRoot).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
@@ -47,7 +58,16 @@ namespace BlackMirror.Tests
             UnityEngine.Application.logMessageReceived += OnLog;
             UnityEngine.Application.dataPath = Path.Combine(dataFolder, "BlackMirror_Data");
             UnityEngine.Application.persistentDataPath = userFolder;
+            if (prepare != null)
+            {
+                prepare();
+            }
             GameRoot.Main();
+        }
+
+        private static string NewUserFolder()
+        {
+            return Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N"));
         }
 
         private static void OnLog(string condition, string stackTrace, LogType type)

@@ -16,6 +16,7 @@ namespace UnityEngine
     public static class AudioSettings
     {
         private static AudioSpeakerMode _speakerMode = AudioSpeakerMode.Stereo;
+        private static AudioSpeakerMode _driverCapabilities = AudioSpeakerMode.Stereo;
 
         // The rate Unity's mixer runs at on a usual desktop device.
         public static int outputSampleRate
@@ -23,9 +24,11 @@ namespace UnityEngine
             get { return 48000; }
         }
 
+        // A test can stand for a device with more speakers.
         public static AudioSpeakerMode driverCapabilities
         {
-            get { return AudioSpeakerMode.Stereo; }
+            get { return _driverCapabilities; }
+            internal set { _driverCapabilities = value; }
         }
 
         // Changing the speaker mode resets the audio system, which stops every sound that plays.
@@ -44,6 +47,12 @@ namespace UnityEngine
                     source.Stop();
                 }
             }
+        }
+
+        internal static void Reset()
+        {
+            _speakerMode = AudioSpeakerMode.Stereo;
+            _driverCapabilities = AudioSpeakerMode.Stereo;
         }
     }
 }

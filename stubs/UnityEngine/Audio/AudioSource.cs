@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AudioSource, which plays its clip for the clip's length over its pitch in game time, and outputs no sound.
+// Stand-in for the Unity engine: AudioSource, which plays its clip for the clip's length over its pitch in game time, and outputs no sound to a device.
 using System;
 using UnityEngine.Audio;
 
@@ -121,10 +121,19 @@ namespace UnityEngine
             _playback.Paused = false;
         }
 
-        // There is no sound output here, so what the mixer hears is silence.
+        // What the source sends to the mixer: the clip's samples up to where it plays, by its volume; silence while it doesn't play.
         public void GetOutputData(float[] samples, int channel)
         {
             Array.Clear(samples, 0, samples.Length);
+            if (!isPlaying || _clip == null || _playback.Delay > 0f)
+            {
+                return;
+            }
+            var end = (int)(_playback.Time * _clip.frequency);
+            for (var i = 0; i < samples.Length; i++)
+            {
+                samples[i] = _clip.GetSample(end - samples.Length + i, channel) * _volume;
+            }
         }
 
         internal override void EngineUpdate()

@@ -57,7 +57,10 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.SoundSystem
 
             var playbackItem = PlaySound(soundMapping.SoundId, prefabName, mixerName);
 
-            playbackItem.CanBePaused = false;
+            if (playbackItem != null)
+            {
+                playbackItem.CanBePaused = false;
+            }
 
             return playbackItem;
         }

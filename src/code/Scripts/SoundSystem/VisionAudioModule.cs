@@ -30,14 +30,20 @@ namespace GalsaNia.Audio
         public void VisionActivated()
         {
             _slowdownItem = PlaySound(_settings.VisionLoop, "", "");
-            _slowdownItem.Claim();
-            _slowdownItem.Source.volume = 0;
-            _slowdownItem.Source.loop = true;
+            if (_slowdownItem != null)
+            {
+                _slowdownItem.Claim();
+                _slowdownItem.Source.volume = 0;
+                _slowdownItem.Source.loop = true;
+            }
 
             _timeoutItem = PlaySound(_settings.TimeoutLoop, "", "");
-            _timeoutItem.Claim();
-            _timeoutItem.Source.volume = 0f;
-            _timeoutItem.Source.loop = true;
+            if (_timeoutItem != null)
+            {
+                _timeoutItem.Claim();
+                _timeoutItem.Source.volume = 0f;
+                _timeoutItem.Source.loop = true;
+            }
 
             _lastSlowdown = 0f;
         }
@@ -61,12 +67,18 @@ namespace GalsaNia.Audio
 
             _lastSlowdown = value;
 
-            _slowdownItem.Source.volume = Mathf.InverseLerp(0.3f, 1.0f, value);
+            if (_slowdownItem != null)
+            {
+                _slowdownItem.Source.volume = Mathf.InverseLerp(0.3f, 1.0f, value);
+            }
         }
 
         public void UpdateTimeout(float value)
         {
-            _timeoutItem.Source.volume = Mathf.InverseLerp(0.35f, 0.9f, value);
+            if (_timeoutItem != null)
+            {
+                _timeoutItem.Source.volume = Mathf.InverseLerp(0.35f, 0.9f, value);
+            }
         }
 
         public void VisionDeactivated()

@@ -53,6 +53,7 @@ namespace GalsaNia.Audio
                 else
                 {
                     Debug.LogWarning("Audio Clip or Collection with name '" + soundId + "' not found");
+                    item.Release();
                     return null;
                 }
             }
@@ -78,6 +79,8 @@ namespace GalsaNia.Audio
                 else
                 {
                     Debug.LogWarning("Audio Clip or Collection with name '" + soundId + "' not found");
+                    item.Release();
+                    return null;
                 }
             }
             return item;

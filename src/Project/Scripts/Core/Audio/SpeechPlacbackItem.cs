@@ -30,7 +30,7 @@ namespace GalsaNia.Audio
                 }
                 if (_clip == null)
                 {
-                    return false;
+                    return IsDummyPlayback;
                 }
                 return _playback.Done;
             }

@@ -141,7 +141,11 @@ namespace GalsaNia.Audio
 			{
 				foreach (var characterSoundSettings in GetCharacter(characterIds))
 				{
-					return characterSoundSettings.GetSoundId(eventId);
+					var soundId = characterSoundSettings.GetSoundId(eventId);
+					if (soundId != null)
+					{
+						return soundId;
+					}
 				}
 				return null;
 			}
@@ -150,7 +154,11 @@ namespace GalsaNia.Audio
 			{
 				foreach (var characterSoundSettings in GetCharacter(characterIds))
 				{
-					return characterSoundSettings.GetStepSoundId(eventId, groundMask);
+					var soundId = characterSoundSettings.GetStepSoundId(eventId, groundMask);
+					if (soundId != null)
+					{
+						return soundId;
+					}
 				}
 				return null;
 			}

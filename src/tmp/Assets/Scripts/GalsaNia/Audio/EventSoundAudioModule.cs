@@ -89,7 +89,7 @@ namespace GalsaNia.Audio
 			var prefabName = animationEvent.EventEntity.GetStringProperty("audioPrefab", null);
 
 			var mixer = GetChannel(mixerName);
-			var source = animationEventOutfitter.GetPostion(animationEvent.EventEntity.GetStringProperty("ContactSourceBone", null));
+			var source = animationEventOutfitter.GetPostion(ServiceLocator.GetService<GalsaNia.Animations.Entities.IEntityDatabase>().GetNameById(animationEvent.EventEntity.GetStringProperty("ContactSourceBone", null)));
 			var id = animationEvent.EventEntity.GetStringProperty("audioId", null);
 
 			PlaySoundAtPosition(id, prefabName, mixerName, source);

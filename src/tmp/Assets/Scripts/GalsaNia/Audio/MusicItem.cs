@@ -126,6 +126,11 @@ namespace GalsaNia.Audio
 		{
 			if (_state != MusicState.Canceled)
 			{
+				if (music == null)
+				{
+					Debug.LogWarning("Music '" + _musicId + "' was not found");
+					_playMode = MusicPlayMode.Once;
+				}
 				_source.clip = music;
 				_source.volume = _maxVolume;
 				

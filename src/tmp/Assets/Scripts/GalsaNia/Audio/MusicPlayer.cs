@@ -30,9 +30,14 @@ namespace GalsaNia.Audio
 			}
 			Debug.Log("[music]Try to play music " + item.MusicId);
 
-			if (_currentMusic == null && _musicQueue.Count == 0)
+			if (_currentMusic == null)
 			{
-				Enqueue(item);
+				// the queued track hasn't started yet, so the request competes with it
+				if (_musicQueue.Count == 0 || item.Priority >= _musicQueue.Peek().Priority || force)
+				{
+					_musicQueue.Clear();
+					Enqueue(item);
+				}
 				Debug.Log("[music]empty queue");
 				return;
 			}
