@@ -17,7 +17,6 @@ namespace UnityEngine
         private static readonly List<Invocation> _invocations = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
-        private static readonly object _nextFrame = new object();
         private static float _fixedAccumulator;
 
         public static bool QuitRequested { get; internal set; }
@@ -35,6 +34,12 @@ namespace UnityEngine
         private class WaitUntilTime
         {
             public float Time;
+        }
+
+        // A coroutine that yielded null goes on in the next frame, not in the one it yielded in.
+        private class WaitNextFrame
+        {
+            public int Frame;
         }
 
         public static void RunFrame(float deltaTime)
@@ -345,9 +350,10 @@ namespace UnityEngine
 
         private static bool IsDueInUpdate(object waitingFor)
         {
-            if (waitingFor == _nextFrame)
+            var next = waitingFor as WaitNextFrame;
+            if (next != null)
             {
-                return true;
+                return Time.frameCount > next.Frame;
             }
             var wait = waitingFor as WaitUntilTime;
             if (wait != null)
@@ -437,7 +443,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    coroutine._waitingFor = _nextFrame;
+                    coroutine._waitingFor = new WaitNextFrame { Frame = Time.frameCount };
                 }
                 return;
             }

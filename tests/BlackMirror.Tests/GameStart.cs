@@ -26,9 +26,10 @@ namespace BlackMirror.Tests
             }
         }
 
-        public static void Start()
+        // dataFolder: a folder of the test's own in place of the shipped data
+        public static void Start(string dataFolder = null)
         {
-            Start(DataFolder, NewUserFolder(), null);
+            Start(dataFolder ?? DataFolder, NewUserFolder(), null);
         }
 
         // Starts on the given data folder, keeping the user's storage in the given folder (the same one for a restart).

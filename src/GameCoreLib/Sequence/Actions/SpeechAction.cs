@@ -1,9 +1,10 @@
 using GalsaNia.GameCoreLib.Assets;
 using GalsaNia.GameCoreLib.Assets.Components;
+using GalsaNia.GameCoreLib.Views;
 
 namespace GalsaNia.GameCoreLib.Sequence.Actions
 {
-    // Speaks a text; done when the speech is over and Delay seconds have passed.
+    // Speaks a text, shown in the spoken-text view; done when the speech is over and Delay seconds have passed.
     public class SpeechAction : SeqAction
     {
         private float _elapsed;
@@ -20,6 +21,11 @@ namespace GalsaNia.GameCoreLib.Sequence.Actions
         protected override void Start()
         {
             _elapsed = 0f;
+            var view = ServiceLocator.GetService<ISpokenTextView>();
+            if (view != null && Text.Component != null)
+            {
+                view.ShowSpokenText(Text.Component);
+            }
         }
 
         public override void Update(float dt)

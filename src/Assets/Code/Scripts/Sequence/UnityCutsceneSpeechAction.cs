@@ -63,7 +63,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Sequence
 
             var currentPlaybackTime = currentPlayback.Time - _offset;
 
-            foreach (var speech in _speeches.Where(s => s.Start > _lastPlaybackTime && s.Start <= currentPlaybackTime))
+            foreach (var speech in _speeches.Where(s => s.Start >= _lastPlaybackTime && s.Start <= currentPlaybackTime))
             {
                 ShowSpeech(speech.Text.Component);
             }

@@ -25,7 +25,11 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Sequence
             {
                 Vector3 position;
                 Quaternion rotation;
-                aac.GetAnimationOrigin(AnimationName, out position, out rotation);
+                if (!aac.GetAnimationOrigin(AnimationName, out position, out rotation))
+                {
+                    Debug.LogWarning(string.Format("Animation '{0}' of '{1}' has no origin", AnimationName, SceneObjectId));
+                    return;
+                }
 
                 sceneObject.transform.position = position;
                 sceneObject.transform.rotation = rotation;

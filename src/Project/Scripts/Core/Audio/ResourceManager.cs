@@ -47,7 +47,7 @@ namespace GalsaNia.Audio
 				_speechLang = setting.Value;
 				var speechPath = Path.Combine(PathUtil.GetLangPath(_speechLang), "speech.data");
 				Debug.Log("loading speech [" + _speechLang + "]: " + speechPath);
-				if (File.Exists(speechPath))
+				if (File.Exists(speechPath) || Directory.Exists(speechPath))
 					_speechBundle = AssetBundle.LoadFromFile(speechPath);
 				else
 				{
