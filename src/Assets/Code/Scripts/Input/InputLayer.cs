@@ -56,6 +56,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
 
 		// click listeners added to buttons, kept so they can be removed again
 		private Dictionary<InputEntity, UnityEngine.Events.UnityAction> _buttonListeners = new Dictionary<InputEntity, UnityEngine.Events.UnityAction>();
+		private Dictionary<InputEntity, List<EventTrigger.Entry>> _buttonTriggers = new Dictionary<InputEntity, List<EventTrigger.Entry>>();
 
 		private bool _isBlocked = true;
 
@@ -406,7 +407,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
 		        // add to button directly
 		        UnityEngine.Events.UnityAction onClick = delegate ()
 		        {
-		            if (!Manager.IsBlocked(this))
+		            if (!_isBlocked)
 		            {
 		                entity.handler(entity.action, InputState.Activated, false);
 		            }
@@ -430,6 +431,9 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
 
                     AddTrigger(trigger, EventTriggerType.PointerExit, delegate (BaseEventData data) { if (_buttonTimePressed.ContainsKey(entity.action))
                     { _buttonTimePressed.Remove(entity.action); } });
+
+                    // kept so that unregistering takes the three entries off the trigger again
+                    _buttonTriggers[entity] = trigger.triggers.GetRange(trigger.triggers.Count - 3, 3);
 
                 }
             }
@@ -458,6 +462,13 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
 		        {
 		            entity.button.onClick.RemoveListener(onClick);
 		            _buttonListeners.Remove(entity);
+		        }
+
+		        List<EventTrigger.Entry> entries;
+		        if (_buttonTriggers.TryGetValue(entity, out entries))
+		        {
+		            entity.button.GetComponent<EventTrigger>().triggers.RemoveAll(entries.Contains);
+		            _buttonTriggers.Remove(entity);
 		        }
             }
 

@@ -397,7 +397,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
 			{
 				foreach (var axisInput in mapping.AssignedAxes)
 				{
-					if (axisInput == input)
+					if (InputConflictChecker.Conflict(input, axisInput))
 					{
 						conflicts.Add(new AxisMappingConflict(mapping, axisInput));
 					}
@@ -412,6 +412,17 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
 			foreach (var mapping in _actionMappings.Values)
 			{
 				mapping.LateUpdate();
+			}
+
+			foreach (var mapping in _axisMappings.Values)
+			{
+				foreach (var axisInput in mapping.AssignedAxes)
+				{
+					if (axisInput is CombinedAxisInput)
+					{
+						((CombinedAxisInput) axisInput).LateUpdate();
+					}
+				}
 			}
 		}
 	}

@@ -128,6 +128,10 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Raw
         {
             get { return !Active && _wasActive; }
         }
+        public void LateUpdate()
+        {
+            _wasActive = Active;
+        }
         public override Sprite Sprite
         {
             get { return null; }

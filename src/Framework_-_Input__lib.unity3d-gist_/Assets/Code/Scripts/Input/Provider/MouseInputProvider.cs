@@ -126,6 +126,18 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider
             {
                 mouseDragInput.LateUpdate();
             }
+            foreach (MouseMoveInput mouseMoveInput in MouseMoveInputs)
+            {
+                mouseMoveInput.LateUpdate();
+            }
+            foreach (MouseWheelInput mouseWheelInput in MouseWheelInputs)
+            {
+                mouseWheelInput.LateUpdate();
+            }
+            foreach (MouseScreenEdgeInput screenEdgeInput in MouseScreenEdgeInputs)
+            {
+                screenEdgeInput.LateUpdate();
+            }
         }
         #endregion
 

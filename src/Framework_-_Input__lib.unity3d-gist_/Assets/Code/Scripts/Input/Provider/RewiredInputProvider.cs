@@ -115,7 +115,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider
         #endregion
         public override void Rumble(float duration, float intensity)
         {
-            Rewired.Joystick stick = Player.controllers.GetLastActiveController() as Rewired.Joystick;
+            Rewired.Joystick stick = Player == null ? null : Player.controllers.GetLastActiveController() as Rewired.Joystick;
             if (stick != null)
             {
                 CoroutineJob job = ServiceLocator.GetService<IJobSystem>().CreateJob<CoroutineJob>("rumble");
@@ -125,7 +125,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider
 
         public override void Rumble(float intensity)
         {
-            Rewired.Joystick stick = Player.controllers.GetLastActiveController() as Rewired.Joystick;
+            Rewired.Joystick stick = Player == null ? null : Player.controllers.GetLastActiveController() as Rewired.Joystick;
             if (stick != null)
             {
                 stick.SetVibration(intensity,intensity);

@@ -34,6 +34,11 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Raw
         public override Sprite Sprite { get { return null; } }
         #endregion
 
+        public void LateUpdate()
+        {
+            _wasActive = Active;
+        }
+
         public override bool AssignableByUser
         {
             get

@@ -586,7 +586,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 		{
 			// select the first keybinding button
 			var abstractButton = transform.GetComponentInChildren<KeybindingButtonWidget> ();
-			abstractButton.Button.Select();
+			if (abstractButton != null)
+				abstractButton.Button.Select();
 		}
 
 
