@@ -75,19 +75,20 @@ namespace GalsaNia.GameCoreLib
                 op.IsDone = true;
                 return op;
             }
-            var thread = new Thread(() => InitializeAll(initializables, op));
+            var thread = new Thread(() => InitializeAll(initializables, op, _services));
             thread.IsBackground = true;
             thread.Name = "GameCoreRoot.Initialize";
             thread.Start();
             return op;
         }
 
-        private static void InitializeAll(List<IInitializable> services, InitializationOp op)
+        private static void InitializeAll(List<IInitializable> services, InitializationOp op, ServiceManager root)
         {
             var started = new HashSet<IInitializable>();
             try
             {
-                while (true)
+                // a root that another one replaced stops initializing its services
+                while (ServiceLocator.Instance == root)
                 {
                     foreach (var service in services.Where(s => !started.Contains(s) && s.MayInitialize).ToList())
                     {
@@ -102,6 +103,10 @@ namespace GalsaNia.GameCoreLib
                         break;
                     }
                     Thread.Sleep(1);
+                }
+                if (ServiceLocator.Instance != root)
+                {
+                    return;
                 }
             }
             catch (Exception e)
