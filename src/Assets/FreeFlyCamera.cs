@@ -40,8 +40,8 @@ public class FlyCam : MonoBehaviour
 
     void Awake()
     {
-        startPosition = new Vector3(16.5f, 18.3f, 11.7f);
-        startRotation = Quaternion.Euler(33f, 243f, 0f);
+        startPosition = transform.position;
+        startRotation = transform.rotation;
     }
 
     void Update()

@@ -91,6 +91,7 @@ namespace UnityEngine
             {
                 DestroyNow(go);
             }
+            AssetBundle.UnloadAll();
             GameObjects.Clear();
             Components.Clear();
             Coroutines.Clear();
@@ -104,7 +105,6 @@ namespace UnityEngine
             Input.Reset();
             AudioSettings.Reset();
             SceneManagement.SceneManager.Reset();
-            AssetBundle.Reset();
         }
 
         internal static void Register(GameObject go)

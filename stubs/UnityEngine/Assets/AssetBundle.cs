@@ -51,12 +51,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        // A fresh start of the player has no bundle loaded; for the tests.
-        internal static void Reset()
-        {
-            _loaded.Clear();
-        }
-
         // A bundle file's assets are read from its contents, unpacked into a temporary folder.
         private static string Extract(string file)
         {
@@ -180,6 +174,15 @@ namespace UnityEngine
             }
             _assets.Clear();
             DestroyImmediate(this, true);
+        }
+
+        // A fresh start of the player has no bundle loaded; for PlayerLoop.Reset.
+        internal static void UnloadAll()
+        {
+            foreach (var bundle in _loaded.Values.ToArray())
+            {
+                bundle.Unload(true);
+            }
         }
 
         // Unity finds a bundle's asset by its path, its file name or its name, ignoring case.

@@ -68,17 +68,13 @@ namespace GalsaNia.Audio
             _lastSlowdown = value;
 
             if (_slowdownItem != null)
-            {
                 _slowdownItem.Source.volume = Mathf.InverseLerp(0.3f, 1.0f, value);
-            }
         }
 
         public void UpdateTimeout(float value)
         {
             if (_timeoutItem != null)
-            {
                 _timeoutItem.Source.volume = Mathf.InverseLerp(0.35f, 0.9f, value);
-            }
         }
 
         public void VisionDeactivated()

@@ -247,7 +247,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CameraSystem
                     Camera.GetComponent<PostProcessingBehaviour>().enabled = false;
                 }
             }
-            ServiceLocator.GetService<IPickingControl>().SetPickingType(PickingType.None);
+            ServiceLocator.GetService<IPickingControl>()?.SetPickingType(PickingType.None);
         }
 
         public static void SetCameraActive(Camera camera, bool active)

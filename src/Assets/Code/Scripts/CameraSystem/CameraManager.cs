@@ -173,10 +173,10 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CameraSystem
                     if (_directors[locationId] == director)
                     {
                         Debug.LogWarning("Director for location id " + locationId + " already registered");
-                        return;
+                        continue;
                     }
                     Debug.LogError("There is already another director registered for location id " + locationId);
-                    return;
+                    continue;
                 }
                 _directors.Add(locationId, director);
                 if (_activeCameraId == locationId)

@@ -23,7 +23,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Showroom
             {
                 return
                     @"Screenshots can be made in 1x - 4x the current game resoltuion
-Screenshots are placed in ""<user documents>/Black Mirror/BlackMirrorrScreenshots""";
+Screenshots are placed in ""<user documents>/BlackMirror/BlackMirrorScreenshots""";
             }
         }
 

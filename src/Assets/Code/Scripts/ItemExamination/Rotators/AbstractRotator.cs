@@ -28,6 +28,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.ItemExamination.Rotators
         {
             // update position
             _position = new Vector3(horizontal, vertical, zoom);
+            Zoom = zoom;
             this.ClampPosition();
 
             if (InvertTransformation)

@@ -20,13 +20,13 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.ItemExamination.Rotators
             Vector3 result;
             if (Mathf.Abs(_position.y) < HalfSideLength)
             {
-                result = Quaternion.Euler(0, _position.x, 0) * Vector3.forward + new Vector3(0, -_position.y, 0);
+                result = Quaternion.Euler(0, _position.x, 0) * Vector3.forward * CapsuleRadius + new Vector3(0, -_position.y, 0);
             }
             else
             {
                 float sign = Mathf.Sign(_position.y);
                 float radianAngle = Mathf.Abs(_position.y) - HalfSideLength;
-                result = new Vector3(0, -sign * HalfSideLength, 0) + Quaternion.Euler(sign * radianAngle * 180 / CapsuleRadius, _position.x, 0) * Vector3.forward;
+                result = new Vector3(0, -sign * HalfSideLength, 0) + Quaternion.Euler(sign * radianAngle * 180 / CapsuleRadius, _position.x, 0) * Vector3.forward * CapsuleRadius;
             }
             return -result / Zoom;
         }

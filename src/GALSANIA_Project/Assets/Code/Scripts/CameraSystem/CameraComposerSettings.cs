@@ -281,6 +281,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CameraSystem
 
         public static void LoadFromCameraComposerModule(CameraComposerModule module, ref CameraComposerSettings settings)
         {
+            settings = settings ?? new CameraComposerSettings();
             settings.HardEdgeLeft = module.Settings.HardEdgeLeft;
             settings.HardEdgeTop = module.Settings.HardEdgeTop;
             settings.HardEdgeRight = module.Settings.HardEdgeRight;

@@ -193,8 +193,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Vision
                 float t = Mathf.InverseLerp(0.5f, 1.0f, timeoutIntensity);
                 _inputManager.Rumble(t);
             }
-            
-            _inputManager.Rumble(0f);
+            else
+                _inputManager.Rumble(0f);
             
         }
 
