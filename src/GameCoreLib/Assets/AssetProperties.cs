@@ -117,5 +117,11 @@ namespace GalsaNia.GameCoreLib.Assets
         {
             return GetEnumerator();
         }
+
+        // One "name=value" line a property, as a debug snapshot dumps the game state.
+        public override string ToString()
+        {
+            return string.Join("\n", this.Select(p => p.Key + "=" + p.Value));
+        }
     }
 }

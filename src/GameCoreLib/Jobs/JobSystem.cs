@@ -157,7 +157,11 @@ namespace GalsaNia.GameCoreLib.Jobs
             }
             try
             {
-                job.Execute();
+                // a job that its creator has launched already runs once
+                if (!job.IsRunning)
+                {
+                    job.Execute();
+                }
             }
             catch (Exception e)
             {

@@ -1,8 +1,13 @@
 // Stand-in for the Unity engine: GUILayout, the automatically laid out immediate-mode GUI. Nothing is drawn; controls give back their values.
+using System;
+
 namespace UnityEngine
 {
     public static class GUILayout
     {
+        // Hears the text of each label and button as it is laid out, for a test that reads what a GUI shows.
+        internal static Action<string> Shown;
+
         public static void BeginArea(Rect screenRect)
         {
         }
@@ -47,22 +52,26 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options)
         {
+            Show(text);
         }
 
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
         {
+            Show(text);
         }
 
         // True only when clicked, and nothing clicks here.
         public static bool Button(string text, params GUILayoutOption[] options)
         {
             GUI.TakeControlName();
+            Show(text);
             return false;
         }
 
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
         {
             GUI.TakeControlName();
+            Show(text);
             return false;
         }
 
@@ -99,6 +108,15 @@ namespace UnityEngine
         public static GUILayoutOption Width(float width)
         {
             return new GUILayoutOption(GUILayoutOption.Type.FixedWidth, width);
+        }
+
+        private static void Show(string text)
+        {
+            var shown = Shown;
+            if (shown != null)
+            {
+                shown(text);
+            }
         }
     }
 }

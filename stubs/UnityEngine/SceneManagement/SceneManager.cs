@@ -85,7 +85,10 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         internal static readonly Dictionary<int, string> Names = new Dictionary<int, string>();
+        // Scenes of the build that hold nothing (a test adds them): these load as Unity loads them.
+        internal static readonly HashSet<string> EmptyScenes = new HashSet<string>();
         private static Scene _activeScene;
+        private static int _lastHandle;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -106,6 +109,8 @@ namespace UnityEngine.SceneManagement
             Names.Clear();
             Names[1] = string.Empty;
             _activeScene = new Scene(1);
+            _lastHandle = 1;
+            EmptyScenes.Clear();
         }
 
         public static int sceneCount
@@ -152,7 +157,7 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
-            LogMissing(sceneName);
+            LoadSceneAsync(sceneName, mode);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
@@ -162,8 +167,30 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
-            LogMissing(sceneName);
-            return null;
+            if (!EmptyScenes.Contains(sceneName))
+            {
+                LogMissing(sceneName);
+                return null;
+            }
+            if (mode == LoadSceneMode.Single)
+            {
+                foreach (var root in PlayerLoop.GameObjects.Where(g => g.transform.parent == null && Names.ContainsKey(g.scene.handle)).ToArray())
+                {
+                    Object.Destroy(root);
+                }
+                Names.Clear();
+            }
+            var scene = new Scene(++_lastHandle);
+            Names[scene.handle] = sceneName;
+            if (mode == LoadSceneMode.Single)
+            {
+                _activeScene = scene;
+            }
+            if (sceneLoaded != null)
+            {
+                sceneLoaded(scene, mode);
+            }
+            return new AsyncOperation();
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)

@@ -21,7 +21,6 @@ namespace BlackMirror.Tests.Services
         [Fact]
         public void ARemoteToolGetsAnswersFromTheRunningGameWhileTheMissingKape2ToolIsSkipped()
         {
-            RemotePort.WaitUntilFree(9111);
             GameStart.Start();
             new GameObject("Door").AddComponent<SceneObjectIdentifier>().AssetId = "door_library";
             var director = new GameObject("Director");

@@ -204,12 +204,12 @@ namespace GalsaNia.BlackMirror.Assets.Code.Util
 
         private static string GetUserDirectory ()
         {
-            return System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal);
+            return System.Environment.GetFolderPath (System.Environment.SpecialFolder.UserProfile);
         }
 
         private static void ReadVersion (out string version, out string build)
         {
-            string versionString = ServiceLocator.GetService<IVersionView> ().GetVersion ();
+            string versionString = ServiceLocator.GetService<IGameControl> ().GameVersion;
             if (!string.IsNullOrEmpty (versionString)) {
                 string firstToken = versionString.Split (' ').FirstOrDefault ();
                 if (!string.IsNullOrEmpty (firstToken)) {

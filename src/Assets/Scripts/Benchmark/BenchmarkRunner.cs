@@ -119,7 +119,7 @@ namespace Assets.Code.Scripts.Benchmark {
 			if (File.Exists(filename)) {
 				Debug.Log("Launch file '" + filename + "' exists!");
 				options = new BenchmarkOptions();
-				options.TargetFolder = File.ReadAllText(filename);
+				options.TargetFolder = File.ReadAllText(filename).Trim();
 				return true;
 			} else {
 				Debug.Log("Launch file '" + filename + "' DOES NOT exist!");

@@ -266,6 +266,7 @@ namespace Assets.Code.Scripts.DebugView
 			_modes[_currentMode].Hide();
 			_currentMode = _modes.IndexOf(mode);
 			_modes[_currentMode].Show();
+			UpdateInput();
 		}
 	}
 

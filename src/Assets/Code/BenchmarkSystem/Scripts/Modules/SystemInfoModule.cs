@@ -42,7 +42,7 @@ namespace Assets.Code.Scripts.Benchmark
             WriteSpecs(writer, typeof(SystemInfo));
             WriteSpecs(writer, typeof(QualitySettings));
 
-            writer.Close();
+            CloseCsvWriter(writer);
             yield break;
         }
 

@@ -71,7 +71,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Debugging.DebugView.DebugMode
                 return;
             }
 
-            IEnumerable<string> packages = mapping.GetRequiredPackagesForContextIds(new string[] {location.GetAssetId(), chapter.GetAssetId()});
+            IEnumerable<string> packages = mapping.GetRequiredPackagesForContextIds(new string[] {location.GetAssetId(), chapter.GetAssetId()}.Where(id => id != null).ToArray());
             foreach (string package in packages)
             {
                 GUILayout.Label(package, CreateFontStyle(12,FontStyle.Normal,manager.IsPackageLoaded(package)?FontColor.Green:FontColor.Red));
