@@ -27,12 +27,7 @@ namespace GalsaNia.GameCoreLib
         {
             var root = new GameCoreRoot();
             var bus = new MessageBus(root._jobs);
-            // the root this one replaces stops serving, so that its ports are free again
-            var previous = ServiceLocator.Instance as ServiceManager;
-            if (previous != null)
-            {
-                previous.StopServers();
-            }
+            ServiceManager.StopServers();
             ServiceLocator.Instance = root._services;
             root._services.RegisterInstance<IServiceManager>(root._services);
             root._services.RegisterInstance<IMessageBus>(bus);

@@ -13,7 +13,8 @@ namespace GalsaNia.GameCoreLib
     public class ServiceManager : IServiceManager
     {
         private readonly List<Registration> _registrations = new List<Registration>();
-        private readonly List<RemoteServer> _servers = new List<RemoteServer>();
+        // the servers of every root: a new root stops them, so that their ports are free again
+        private static readonly List<RemoteServer> _servers = new List<RemoteServer>();
 
         private class Registration
         {
@@ -56,7 +57,7 @@ namespace GalsaNia.GameCoreLib
             }
         }
 
-        internal void StopServers()
+        internal static void StopServers()
         {
             lock (_servers)
             {
