@@ -70,14 +70,14 @@ namespace GalsaNia.GameCoreLib
                 op.IsDone = true;
                 return op;
             }
-            var thread = new Thread(() => InitializeAll(initializables, op, _services));
+            var thread = new Thread(() => InitializeAll(initializables, op, _services, _jobs));
             thread.IsBackground = true;
             thread.Name = "GameCoreRoot.Initialize";
             thread.Start();
             return op;
         }
 
-        private static void InitializeAll(List<IInitializable> services, InitializationOp op, ServiceManager root)
+        private static void InitializeAll(List<IInitializable> services, InitializationOp op, ServiceManager root, JobSystem jobs)
         {
             var started = new HashSet<IInitializable>();
             try
@@ -89,7 +89,10 @@ namespace GalsaNia.GameCoreLib
                     {
                         started.Add(service);
                         Logger.Log("Initializing " + service.GetType().Name);
-                        service.Initialize();
+                        lock (jobs.InitializationLock)
+                        {
+                            service.Initialize();
+                        }
                     }
                     var initialized = services.Count(s => s.IsInitialized);
                     op.Progress = services.Count == 0 ? 1f : (float)initialized / services.Count;

@@ -15,6 +15,9 @@ namespace GalsaNia.GameCoreLib.Jobs
         private readonly Queue<KeyValuePair<Action, ManualResetEvent>> _mainThreadActions = new Queue<KeyValuePair<Action, ManualResetEvent>>();
         private readonly List<IJob> _jobs = new List<IJob>();
 
+        // Held while a service initializes on a worker thread: the jobs it creates start once it has set them up.
+        internal readonly object InitializationLock = new object();
+
         public JobSystem()
         {
             _mainThread = Thread.CurrentThread;
@@ -76,6 +79,21 @@ namespace GalsaNia.GameCoreLib.Jobs
                 next.Value.Set();
             }
 
+            if (Monitor.TryEnter(InitializationLock))
+            {
+                try
+                {
+                    AdvanceJobs();
+                }
+                finally
+                {
+                    Monitor.Exit(InitializationLock);
+                }
+            }
+        }
+
+        private void AdvanceJobs()
+        {
             IJob[] jobs;
             lock (_jobs)
             {

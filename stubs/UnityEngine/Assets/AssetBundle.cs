@@ -1,8 +1,7 @@
-// Stand-in for the Unity engine: AssetBundle, a folder whose files are its assets, or a bundle file: a zip archive of such a folder.
+// Stand-in for the Unity engine: AssetBundle, a folder whose files are its assets.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 
 namespace UnityEngine
@@ -10,15 +9,13 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         private static readonly Dictionary<string, AssetBundle> _loaded = new Dictionary<string, AssetBundle>();
-        private readonly string _path;
         private readonly string _root;
         private readonly List<string> _assetPaths;
         private readonly List<string> _scenePaths;
         private readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
 
-        private AssetBundle(string path, string root)
+        private AssetBundle(string root)
         {
-            _path = path;
             _root = root;
             var files = AssetFiles.RelativeFiles(root);
             _assetPaths = files.Where(AssetFiles.IsAsset).ToList();
@@ -28,43 +25,22 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            var fullPath = Path.GetFullPath(path);
-            var isFile = File.Exists(fullPath);
-            if (!isFile && !Directory.Exists(fullPath))
+            var root = Path.GetFullPath(path);
+            if (!Directory.Exists(root))
             {
                 Debug.LogError("Unable to open archive file: " + path);
                 return null;
             }
-            if (_loaded.ContainsKey(fullPath))
+            if (_loaded.ContainsKey(root))
             {
                 Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded.");
                 return null;
             }
-            var root = isFile ? Extract(fullPath) : fullPath;
-            if (root == null)
-            {
-                Debug.LogError("Unable to read header from archive file: " + path);
-                return null;
-            }
-            var bundle = new AssetBundle(fullPath, root);
-            _loaded.Add(fullPath, bundle);
+            var bundle = new AssetBundle(root);
+            _loaded.Add(root, bundle);
             return bundle;
         }
 
-        // A bundle file's assets are read from its contents, unpacked into a temporary folder.
-        private static string Extract(string file)
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "bundle-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                ZipFile.ExtractToDirectory(file, folder);
-                return folder;
-            }
-            catch (InvalidDataException)
-            {
-                return null;
-            }
-        }
 
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
@@ -160,11 +136,7 @@ namespace UnityEngine
 
         public void Unload(bool unloadAllLoadedObjects)
         {
-            _loaded.Remove(_path);
-            if (_root != _path && Directory.Exists(_root))
-            {
-                Directory.Delete(_root, true);
-            }
+            _loaded.Remove(_root);
             if (unloadAllLoadedObjects)
             {
                 foreach (var asset in _assets.Values)

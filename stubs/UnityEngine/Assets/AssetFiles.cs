@@ -18,18 +18,30 @@ namespace UnityEngine
         // A ScriptableObject asset: JSON of its serialized fields, with "m_Script" naming its class, as Unity's .asset files name it.
         private const string ScriptableObjectExtension = ".asset";
         private const string SceneExtension = ".unity";
+        // A prefab is engine content: a test builds one in code and saves it into a bundle folder (SavePrefab). The
+        // file marks it there; the prefab itself stays in memory, out of the world.
+        private const string PrefabExtension = ".prefab";
+        private static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         private static readonly Dictionary<string, Type> _scriptTypes = new Dictionary<string, Type>();
 
         public static bool IsAsset(string file)
         {
             var extension = Extension(file);
             return TextExtensions.Contains(extension) || ImageExtensions.Contains(extension)
-                || extension == AudioExtension || extension == AnimationExtension || extension == ScriptableObjectExtension;
+                || extension == AudioExtension || extension == AnimationExtension || extension == ScriptableObjectExtension || extension == PrefabExtension;
         }
 
         public static bool IsScene(string file)
         {
             return Extension(file) == SceneExtension;
+        }
+
+        // Keeps a copy of the prefab, as Unity's editor saves one, under the file; the object built stays as it is.
+        internal static void SavePrefab(GameObject prefab, string file)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
+            File.WriteAllText(file, prefab.name);
+            _prefabs[Path.GetFullPath(file)] = Cloner.CopyAsset(prefab);
         }
 
         // The files under a folder, as paths relative to it with '/' separators, in a fixed order.
@@ -98,6 +110,15 @@ namespace UnityEngine
             else if (extension == ScriptableObjectExtension)
             {
                 asset = LoadScriptableObject(file, File.ReadAllText(file));
+            }
+            else if (extension == PrefabExtension)
+            {
+                // each load gives a copy of its own, as Unity reads one from the bundle's file
+                GameObject prefab;
+                if (_prefabs.TryGetValue(Path.GetFullPath(file), out prefab))
+                {
+                    asset = Cloner.CopyAsset(prefab);
+                }
             }
             if (asset != null)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using GalsaNia.Audio;
@@ -101,8 +100,7 @@ namespace BlackMirror.Tests.Audio
         {
             foreach (var bundle in _bundles)
             {
-                ZipFile.CreateFromDirectory(bundle.Value, Path.Combine(_folder, bundle.Key));
-                Directory.Delete(bundle.Value, true);
+                Directory.Move(bundle.Value, Path.Combine(_folder, bundle.Key));
             }
             GameStart.Start(_folder, Prepare);
             Frames.Until(() => Sound != null && ((IInitializable)Sound).IsInitialized && ((IInitializable)ServiceLocator.GetService<IAudioListenerControl>()).IsInitialized);

@@ -64,7 +64,7 @@ namespace GalsaNia.BlackMirror.ResourceSystem {
         }
 
         private IEnumerator LoadAsync() {
-            if (!File.Exists(AssetBundleFileName)) {
+            if (!File.Exists(AssetBundleFileName) && !Directory.Exists(AssetBundleFileName)) {
                 Debug.LogError("AssetBundle '" + AssetBundleFileName + "' does not exist!");
             }
 

@@ -96,7 +96,7 @@ namespace GalsaNia.BlackMirror.ResourceSystem {
             name = name.ToLower();
             if (!_packages.ContainsKey(name)) {
                 var fileName = GetBundleFileName(name);
-                if (File.Exists(fileName) || Directory.Exists(fileName)) {
+                if (File.Exists(fileName) || (name.Length > 0 && Directory.Exists(fileName))) {
                     var data = _jobs.CreateJob<AssetBundleData>("[AB] " + name);
                     if (_manifest != null) {
                         data.Package = _manifest.GetPackageByName(name);
@@ -201,7 +201,8 @@ namespace GalsaNia.BlackMirror.ResourceSystem {
 
             var job = _jobs.CreateJob<Job>("RequestScene(" + name + ")");
             foreach (var package in _sceneDependencies.GetRequiredPackagesForLocation(name)) {
-                job.AddSubJob(0, RequestPackage(package, requester + "_" + name) as IJob);
+                var request = RequestPackage(package, requester + "_" + name) as IJob;
+                if (request != null) job.AddSubJob(0, request);
             }
             job.AddSubJob(1, LoadSceneBundle(name, requester));
 

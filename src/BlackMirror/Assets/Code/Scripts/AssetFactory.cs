@@ -171,6 +171,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts
         {
             Debug.Log("Destroying LogicRepresentation for " + logicAsset.Id);
 
+            if (!_representations.ContainsKey(logicAsset)) yield break;
             SceneObjectIdentifier identifier = _representations[logicAsset];
             _representations.Remove(logicAsset);
 

@@ -26,6 +26,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util.ConditionalBehaviours.Ev
 
 		public override void Start()
 		{
+			base.Start();
 			_bus = ServiceLocator.GetService<IMessageBus>();
 			_bus.Subscribe<AnimationStartedMessage>(OnAnimationStarted);
 			if (TriggerDisableCameraEvent)
@@ -36,6 +37,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util.ConditionalBehaviours.Ev
 
 		public override void Stop()
 		{
+			base.Stop();
 			_bus.UnsubscribeAll(this);
 		}
 

@@ -18,12 +18,14 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util.ConditionalBehaviours.Ev
 
 		public override void Start()
 		{
+			base.Start();
 			_bus = ServiceLocator.GetService<IMessageBus>();
 			_bus.Subscribe<CurrentCameraDirectorChangingMessage>(OnCurrentCameraDirectorChanging);
 		}
 
 		public override void Stop()
 		{
+			base.Stop();
 			_bus.UnsubscribeAll(this);
 		}
 

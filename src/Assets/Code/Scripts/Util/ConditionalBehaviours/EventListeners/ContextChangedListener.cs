@@ -12,6 +12,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util.ConditionalBehaviours.Ev
 
 		public override void Start()
 		{
+			base.Start();
 			ServiceLocator.GetService<IMessageBus>().Subscribe<CurrentContextChangedMessage>(OnContextChanged);
 
 			foreach (var context in ServiceLocator.GetService<IGameControl>().CurrentContexts)
@@ -26,6 +27,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util.ConditionalBehaviours.Ev
 
 		public override void Stop()
 		{
+			base.Stop();
 			ServiceLocator.GetService<IMessageBus>().UnsubscribeAll(this);
 		}
 
