@@ -49,7 +49,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             var obj = other as Object;
-            if (obj == null && other != null)
+            if (ReferenceEquals(obj, null) && other != null)
             {
                 return false;
             }

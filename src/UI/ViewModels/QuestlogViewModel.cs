@@ -113,7 +113,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 		protected override void LocalizeContent()
 		{
 			base.LocalizeContent();
-			this.CloseButton.GetComponentInChildren<Text>().text = Localize("ui_close", "Close");
+			this.CloseButton.GetComponentInChildren<Text>(true).text = Localize("ui_close", "Close");
 
 			this.UpdateAllEntries();
 		}

@@ -148,7 +148,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 			base.LocalizeContent();
 			this.transform.Find("Title").GetComponent<Text>().text = Localize("ui_savegame_title", "Save Game");
 			this._newSavegame.Title = Localize("ui_savegame_newsavegame", "New Savegame");
-			this.SaveGameButton.GetComponentInChildren<Text>().text = Localize("ui_savegame_savegame", "Save Game");
+			this.SaveGameButton.GetComponentInChildren<Text>(true).text = Localize("ui_savegame_savegame", "Save Game");
 		}
 	}
 }

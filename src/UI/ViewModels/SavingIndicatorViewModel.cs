@@ -14,7 +14,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 		protected override void LocalizeContent()
 		{
 			base.LocalizeContent();
-			this.GetComponentInChildren<Text>().text = Localize("ui_savegame_saving", "Saving");
+			this.GetComponentInChildren<Text>(true).text = Localize("ui_savegame_saving", "Saving");
 		}
 
 		protected override void CreateInputLayer()

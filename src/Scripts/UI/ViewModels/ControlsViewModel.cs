@@ -99,7 +99,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         protected override void LocalizeContent()
         {
             base.LocalizeContent();
-            CloseButton.GetComponentInChildren<Text>().text = Localize("ui_close", "Close");
+            CloseButton.GetComponentInChildren<Text>(true).text = Localize("ui_close", "Close");
             MoveCameraLabel.text = Localize("ui_controls_movecamera", "Move Camera");
             StrafingLabel.text = Localize("ui_controls_strafing", "Strafing");
             InteractLabel.text = Localize("ui_controls_interact", "Interact");

@@ -214,7 +214,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         protected override void LocalizeContent()
         {
             base.LocalizeContent();
-            DeleteGameButton.GetComponentInChildren<Text>().text = Localize("ui_loadsavegame_delete", "Delete");
+            DeleteGameButton.GetComponentInChildren<Text>(true).text = Localize("ui_loadsavegame_delete", "Delete");
         }
 
         protected virtual void UseSavegame(SavegameWidget savegame)

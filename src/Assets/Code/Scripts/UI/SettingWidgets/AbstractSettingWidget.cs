@@ -24,7 +24,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.SettingWidgets
         protected override void Awake()
         {
             base.Awake();
-            if (string.IsNullOrEmpty(this.SettingName))
+            if (!string.IsNullOrEmpty(this.SettingName))
             {
                 this.RegisterForChanges();
             }

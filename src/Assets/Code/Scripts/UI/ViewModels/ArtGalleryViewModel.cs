@@ -98,7 +98,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         protected override void LocalizeContent()
         {
             base.LocalizeContent();
-            CloseButton.GetComponentInChildren<Text>().text = Localize("ui_close", "Close");
+            CloseButton.GetComponentInChildren<Text>(true).text = Localize("ui_close", "Close");
         }
     }
 }

@@ -336,7 +336,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         protected override void LocalizeContent()
         {
             base.LocalizeContent();
-            CloseButton.GetComponentInChildren<Text>().text = Localize("ui_back", "Back");
+            CloseButton.GetComponentInChildren<Text>(true).text = Localize("ui_back", "Back");
         }
 
         public override void OnShowFinished()

@@ -110,7 +110,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 		public void UpdateProfileUserName()
 		{
 			Debug.Log("updating username: " + _platformManager.User.GetUserName());
-			ViewModel.Find("Profile").GetComponentInChildren<Text>().text = _platformManager.User.GetUserName();
+			ViewModel.Find("Profile").GetComponentInChildren<Text>(true).text = _platformManager.User.GetUserName();
 		}
 
 		private void OnUserChanged()
@@ -595,7 +595,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 
 		private T Find<T>(MenuButton button)
 		{
-			return ButtonParent.Find(button.ToString()).GetComponentInChildren<T>();
+			return ButtonParent.Find(button.ToString()).GetComponentInChildren<T>(true);
 		}
 
 		private void Localize(MenuButton button, string locaKey, string @default)

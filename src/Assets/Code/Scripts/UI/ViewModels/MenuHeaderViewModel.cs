@@ -190,10 +190,10 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         {
             base.LocalizeContent();
 
-            IngameMenuButton.GetComponentInChildren<Text>().text = Localize("ui_header_menu", "Menu");
-            InventoryButton.GetComponentInChildren<Text>().text = Localize("ui_header_inventory", "Inventory");
-            DiaryButton.GetComponentInChildren<Text>().text = Localize("ui_header_diary", "Diary");
-            QuestlogButton.GetComponentInChildren<Text>().text = Localize("ui_header_questlog", "Questlog");
+            IngameMenuButton.GetComponentInChildren<Text>(true).text = Localize("ui_header_menu", "Menu");
+            InventoryButton.GetComponentInChildren<Text>(true).text = Localize("ui_header_inventory", "Inventory");
+            DiaryButton.GetComponentInChildren<Text>(true).text = Localize("ui_header_diary", "Diary");
+            QuestlogButton.GetComponentInChildren<Text>(true).text = Localize("ui_header_questlog", "Questlog");
         }
 
         private bool ShouldBeAvailable(MenuHeaderScreen screen)
@@ -439,6 +439,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
                     IngameMenuButton.isOn = false;
                     InventoryButton.isOn = false;
                     DiaryButton.isOn = false;
+                    QuestlogButton.isOn = false;
                     break;
 
                 case HeaderType.IngameMenu:

@@ -145,11 +145,11 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         {
             base.LocalizeContent();
 
-            StartGameButton.GetComponentInChildren<Text>().text = Localize("ui_newgame_startgame", "Start Game");
+            StartGameButton.GetComponentInChildren<Text>(true).text = Localize("ui_newgame_startgame", "Start Game");
 
             for(int i = 0; i<ChapterButtons.Count(); ++i)
             {
-                ChapterButtons[i].GetComponentInChildren<Text>().text = Localize("ui_newgame_chapter" + (i + 1).ToString(), "Chapter " + (i + 1).ToString());
+                ChapterButtons[i].GetComponentInChildren<Text>(true).text = Localize("ui_newgame_chapter" + (i + 1).ToString(), "Chapter " + (i + 1).ToString());
             }
         }
     }

@@ -100,8 +100,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 		{
 			base.LocalizeContent();
 			
-			CloseButton.GetComponentInChildren<Text>().text = Localize("ui_close", "Close");
-			ReshuffleButton.GetComponentInChildren<Text>().text = Localize("ui_puzzle_reshuffle", "Reshuffle");
+			CloseButton.GetComponentInChildren<Text>(true).text = Localize("ui_close", "Close");
+			ReshuffleButton.GetComponentInChildren<Text>(true).text = Localize("ui_puzzle_reshuffle", "Reshuffle");
 		}
 		
 		protected override void RegisterActions()

@@ -194,9 +194,9 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
             GameSettingsLabel.text = Localize("ui_settings_game_title", "Game");
             QualitySettingsLabel.text = Localize("ui_settings_video_title", "Video");
 
-            AbortButton.GetComponentInChildren<Text>().text = Localize("ui_settings_abort", "Abort");
-            DefaultsButton.GetComponentInChildren<Text>().text = Localize("ui_settings_defaults", "Defaults");
-            SaveButton.GetComponentInChildren<Text>().text = Localize("ui_settings_saveandback", "Save & Back");
+            AbortButton.GetComponentInChildren<Text>(true).text = Localize("ui_settings_abort", "Abort");
+            DefaultsButton.GetComponentInChildren<Text>(true).text = Localize("ui_settings_defaults", "Defaults");
+            SaveButton.GetComponentInChildren<Text>(true).text = Localize("ui_settings_saveandback", "Save & Back");
             AbstractSettingWidget[] widgets = GetComponentsInChildren<AbstractSettingWidget>();
             foreach (AbstractSettingWidget widget in widgets)
             {

@@ -19,7 +19,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets
 
         public void UpdateWidget()
         {
-            Text entryText = GetComponentInChildren<Text>();
+            Text entryText = GetComponentInChildren<Text>(true);
             if (entryText != null)
             {
                 if (_entry != null)

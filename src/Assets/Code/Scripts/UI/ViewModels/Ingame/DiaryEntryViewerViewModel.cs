@@ -97,7 +97,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         protected override void LocalizeContent()
         {
             base.LocalizeContent();
-            CloseButton.GetComponentInChildren<Text>().text = Localize("ui_close", "Close");
+            CloseButton.GetComponentInChildren<Text>(true).text = Localize("ui_close", "Close");
         }
 
         protected override bool OnAction(InputAction action, InputState state, bool handled)

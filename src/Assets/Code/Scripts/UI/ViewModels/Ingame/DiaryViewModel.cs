@@ -142,8 +142,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         protected override void LocalizeContent()
         {
             base.LocalizeContent();
-            CloseButton.GetComponentInChildren<Text>().text = Localize("ui_close", "Close");
-            ExamineButton.GetComponentInChildren<Text>().text = Localize("ui_inventory_examine", "Examine");
+            CloseButton.GetComponentInChildren<Text>(true).text = Localize("ui_close", "Close");
+            ExamineButton.GetComponentInChildren<Text>(true).text = Localize("ui_inventory_examine", "Examine");
         }
 
         private void SetChapter(int chapter)

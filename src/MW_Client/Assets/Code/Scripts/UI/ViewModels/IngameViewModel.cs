@@ -101,7 +101,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         protected override void LocalizeContent()
         {
             base.LocalizeContent();
-            LeaveCloseupButton.GetComponentInChildren<Text>().text = Localize("ui_ingame_leavecloseup", "Leave");
+            LeaveCloseupButton.GetComponentInChildren<Text>(true).text = Localize("ui_ingame_leavecloseup", "Leave");
         }
 
         private void OnContextChangeRequested(ContextChangeRequestedMessage obj)
@@ -131,7 +131,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 
         private void OnInteractionBlockChanged(InteractionBlockChangedMessage obj)
         {
-            LeaveCloseupButton.GetComponentInChildren<Text>().enabled = obj.MayInteract(BlockOperations.Movement);
+            LeaveCloseupButton.GetComponentInChildren<Text>(true).enabled = obj.MayInteract(BlockOperations.Movement);
         }
 
         private bool OnIngameInteraction(InputAction action, InputState state, bool handled)

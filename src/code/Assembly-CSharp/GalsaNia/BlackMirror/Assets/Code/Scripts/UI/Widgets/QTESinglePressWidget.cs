@@ -90,7 +90,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets
         {
             base.ClearMemberVariables();
             _finished = false;
-            GetComponentInChildren<Animator>().SetBool("Pressed", false);
+            GetComponentInChildren<Animator>(true).SetBool("Pressed", false);
         }
 
         /// <summary>

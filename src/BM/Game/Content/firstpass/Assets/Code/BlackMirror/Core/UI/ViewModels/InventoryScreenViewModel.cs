@@ -242,7 +242,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         {
             base.LocalizeContent ();
 
-            CloseButton.GetComponentInChildren<Text>().text = Localize("ui_back", "Back");
+            CloseButton.GetComponentInChildren<Text>(true).text = Localize("ui_back", "Back");
 
             foreach (var item in ItemButtonAssets) 
             {

@@ -61,7 +61,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
         {
             base.LocalizeContent ();
             transform.FindChild("Title").GetComponent<Text>().text = Localize("ui_loadgame_title", "Load Game");
-            LoadGameButton.GetComponentInChildren<Text>().text = Localize("ui_loadgame_loadgame", "Load Game");
+            LoadGameButton.GetComponentInChildren<Text>(true).text = Localize("ui_loadgame_loadgame", "Load Game");
         }
     }
 }
