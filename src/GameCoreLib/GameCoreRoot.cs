@@ -18,11 +18,6 @@ namespace GalsaNia.GameCoreLib
         {
         }
 
-        public IServiceManager Services
-        {
-            get { return _services; }
-        }
-
         public static GameCoreRoot Create(params IPluginRoot[] plugins)
         {
             var root = new GameCoreRoot();

@@ -11,11 +11,6 @@ public class BezierSpline : MonoBehaviour
     [SerializeField]
     private BezierControlPointMode[] _modes = NewModes();
 
-    public int CurveCount
-    {
-        get { return (_points.Length - 1) / 3; }
-    }
-
     public Vector3 GetControlPoint(int index)
     {
         return _points[index];
@@ -46,25 +41,6 @@ public class BezierSpline : MonoBehaviour
         EnforceMode(index);
     }
 
-    public Vector3 GetPoint(float t)
-    {
-        int i;
-        t = CurveParameter(t, out i);
-        return transform.TransformPoint(Bezier.GetPoint(_points[i], _points[i + 1], _points[i + 2], _points[i + 3], t));
-    }
-
-    public Vector3 GetVelocity(float t)
-    {
-        int i;
-        t = CurveParameter(t, out i);
-        return transform.TransformPoint(Bezier.GetFirstDerivative(_points[i], _points[i + 1], _points[i + 2], _points[i + 3], t)) - transform.position;
-    }
-
-    public Vector3 GetDirection(float t)
-    {
-        return GetVelocity(t).normalized;
-    }
-
     public void AddCurve()
     {
         var point = _points[_points.Length - 1];
@@ -85,20 +61,6 @@ public class BezierSpline : MonoBehaviour
     {
         _points = NewPoints();
         _modes = NewModes();
-    }
-
-    // The curve that t in [0, 1] over the whole spline falls on, and t along that curve.
-    private float CurveParameter(float t, out int firstPoint)
-    {
-        if (t >= 1f)
-        {
-            firstPoint = _points.Length - 4;
-            return 1f;
-        }
-        t = Mathf.Clamp01(t) * CurveCount;
-        var curve = (int)t;
-        firstPoint = curve * 3;
-        return t - curve;
     }
 
     // Ties the handle opposite to the one just moved to the joint's mode; the spline's two ends are free.

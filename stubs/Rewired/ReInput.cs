@@ -34,11 +34,6 @@ namespace Rewired
             {
             }
 
-            public int playerCount
-            {
-                get { return _players.Count; }
-            }
-
             public IList<Player> Players
             {
                 get { return _players.AsReadOnly(); }
@@ -57,16 +52,6 @@ namespace Rewired
 
             internal ControllerHelper()
             {
-            }
-
-            public int joystickCount
-            {
-                get { return _joysticks.Count; }
-            }
-
-            public IList<Joystick> Joysticks
-            {
-                get { return _joysticks.AsReadOnly(); }
             }
 
             // Plugs a joystick in, as the host or a test does; as Rewired does by default, the first player without one gets it.

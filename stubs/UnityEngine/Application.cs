@@ -16,16 +16,6 @@ namespace UnityEngine
 
         public static string persistentDataPath { get; set; }
 
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
-        public static string temporaryCachePath
-        {
-            get { return Path.GetTempPath(); }
-        }
-
         public static RuntimePlatform platform
         {
             get { return RuntimePlatform.LinuxPlayer; }
@@ -46,11 +36,6 @@ namespace UnityEngine
             get { return false; }
         }
 
-        public static bool isMobilePlatform
-        {
-            get { return false; }
-        }
-
         public static SystemLanguage systemLanguage { get; set; }
 
         public static string productName { get; set; }
@@ -59,14 +44,7 @@ namespace UnityEngine
 
         public static string version { get; set; }
 
-        public static string unityVersion
-        {
-            get { return "5.6.4f1"; }
-        }
-
         public static int targetFrameRate { get; set; }
-
-        public static bool runInBackground { get; set; }
 
         public static ThreadPriority backgroundLoadingPriority { get; set; }
 
@@ -93,10 +71,6 @@ namespace UnityEngine
         public static void CaptureScreenshot(string filename)
         {
             File.WriteAllBytes(filename, new Texture2D(Screen.width, Screen.height).EncodeToPNG());
-        }
-
-        public static void OpenURL(string url)
-        {
         }
 
         internal static void Log(string condition, string stackTrace, LogType type)

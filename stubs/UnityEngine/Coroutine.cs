@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: coroutines and what they may yield.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -76,40 +75,9 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !_predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return _predicate(); }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private bool _isDone;
-        private Action<AsyncOperation> _completed;
 
         public AsyncOperation()
         {
@@ -127,25 +95,7 @@ namespace UnityEngine
             get { return _isDone ? 1f : (allowSceneActivation ? 0f : 0.9f); }
         }
 
-        public int priority { get; set; }
-
         public bool allowSceneActivation { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (_isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    _completed += value;
-                }
-            }
-            remove { _completed -= value; }
-        }
 
         // Called once a frame until done; the engine's loads finish on the frame after they were asked for.
         internal virtual bool TryComplete()
@@ -161,10 +111,6 @@ namespace UnityEngine
         internal virtual void Complete()
         {
             _isDone = true;
-            if (_completed != null)
-            {
-                _completed(this);
-            }
         }
     }
 }

@@ -30,11 +30,6 @@ namespace UnityEngine
 
         public static string inputString { get; set; }
 
-        public static bool anyKey
-        {
-            get { return _held.Count > 0; }
-        }
-
         public static bool anyKeyDown
         {
             get { return _held.Any(k => !_heldLastFrame.Contains(k)); }
@@ -77,11 +72,6 @@ namespace UnityEngine
         {
             float value;
             return _axes.TryGetValue(axisName, out value) ? value : 0f;
-        }
-
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
         }
 
         public static bool GetMouseButton(int button)

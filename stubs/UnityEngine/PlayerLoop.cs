@@ -14,7 +14,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<AsyncOperation> PendingOperations = new List<AsyncOperation>();
         private static readonly List<WeakReference<Object>> _assets = new List<WeakReference<Object>>();
-        private static readonly List<Invocation> _invocations = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         private static float _fixedAccumulator;
@@ -22,14 +21,6 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
 
         public static event Action OnGUI;
-
-        private class Invocation
-        {
-            public MonoBehaviour Target;
-            public string MethodName;
-            public float Due;
-            public float RepeatRate;
-        }
 
         private class WaitUntilTime
         {
@@ -70,7 +61,6 @@ namespace UnityEngine
                     Guard(component.EngineUpdate);
                 }
             }
-            RunInvocations();
             ResumeCoroutines(IsDueInUpdate);
             CallAll("LateUpdate");
             ProcessDestroyQueue();
@@ -96,7 +86,6 @@ namespace UnityEngine
             Components.Clear();
             Coroutines.Clear();
             PendingOperations.Clear();
-            _invocations.Clear();
             _destroyQueue.Clear();
             _fixedAccumulator = 0f;
             QuitRequested = false;
@@ -455,52 +444,6 @@ namespace UnityEngine
             Coroutines.Remove(coroutine);
         }
 
-        internal static void Invoke(MonoBehaviour target, string methodName, float time, float repeatRate)
-        {
-            _invocations.Add(new Invocation { Target = target, MethodName = methodName, Due = Time.time + time, RepeatRate = repeatRate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string methodName)
-        {
-            _invocations.RemoveAll(i => i.Target == target && (methodName == null || i.MethodName == methodName));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string methodName)
-        {
-            return _invocations.Any(i => i.Target == target && (methodName == null || i.MethodName == methodName));
-        }
-
-        private static void RunInvocations()
-        {
-            foreach (var invocation in _invocations.Where(i => i.Due <= Time.time).ToArray())
-            {
-                if (invocation.RepeatRate > 0f)
-                {
-                    invocation.Due += invocation.RepeatRate;
-                }
-                else
-                {
-                    _invocations.Remove(invocation);
-                }
-                if (invocation.Target._destroyed)
-                {
-                    _invocations.Remove(invocation);
-                    continue;
-                }
-                if (!invocation.Target.gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                var method = FindMethod(invocation.Target.GetType(), invocation.MethodName, 0);
-                if (method == null)
-                {
-                    Debug.LogError("Trying to Invoke method: " + invocation.Target.GetType().Name + "." + invocation.MethodName + " couldn't be called.");
-                    continue;
-                }
-                Invoke(method, invocation.Target, null);
-            }
-        }
-
         internal static void ScheduleDestroy(Object obj, float delay)
         {
             _destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
@@ -576,7 +519,6 @@ namespace UnityEngine
             if (behaviour != null)
             {
                 StopCoroutines(behaviour);
-                CancelInvoke(behaviour, null);
                 if (component._awoken)
                 {
                     Call(component, "OnDestroy");

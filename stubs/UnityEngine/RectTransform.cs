@@ -8,20 +8,6 @@ namespace UnityEngine
         private Vector2 _pivot = new Vector2(0.5f, 0.5f);
         private Vector2 _sizeDelta = new Vector2(100f, 100f);
 
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
-        }
-
-        public enum Edge
-        {
-            Left = 0,
-            Right = 1,
-            Top = 2,
-            Bottom = 3
-        }
-
         private Rect ParentRect
         {
             get
@@ -75,12 +61,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { var position = anchoredPosition; return new Vector3(position.x, position.y, localPosition.z); }
-            set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-        }
-
         public Rect rect
         {
             get
@@ -88,24 +68,6 @@ namespace UnityEngine
                 var size = _sizeDelta + Vector2.Scale(ParentRect.size, _anchorMax - _anchorMin);
                 return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(_sizeDelta, _pivot); }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot); }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var index = (int)axis;
-            var delta = _sizeDelta;
-            delta[index] = size - ParentRect.size[index] * (_anchorMax[index] - _anchorMin[index]);
-            _sizeDelta = delta;
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)

@@ -31,11 +31,6 @@ namespace UnityEngine
 
         public static bool fullScreen { get; set; }
 
-        public static float dpi
-        {
-            get { return 96f; }
-        }
-
         public static Resolution currentResolution
         {
             get { return _current; }
@@ -51,12 +46,6 @@ namespace UnityEngine
                     new Resolution { width = 1920, height = 1080, refreshRate = 60 }
                 };
             }
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            _current = new Resolution { width = width, height = height, refreshRate = _current.refreshRate };
-            fullScreen = fullscreen;
         }
 
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)

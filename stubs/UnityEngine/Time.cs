@@ -15,11 +15,6 @@ namespace UnityEngine
 
         public static float smoothDeltaTime { get; private set; }
 
-        public static float timeSinceLevelLoad
-        {
-            get { return time; }
-        }
-
         public static float realtimeSinceStartup
         {
             get { return unscaledTime; }
@@ -32,8 +27,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; }
 
         public static float maximumDeltaTime { get; set; }
-
-        public static int captureFramerate { get; set; }
 
         public static float timeScale
         {

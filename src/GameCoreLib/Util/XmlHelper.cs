@@ -53,12 +53,6 @@ namespace GalsaNia.GameCoreLib.Util
             get { return _element.Name; }
         }
 
-        public string Text
-        {
-            get { return GetText(); }
-            set { SetText(value); }
-        }
-
         public XmlHelper GetChildNode(string path)
         {
             var node = _element.SelectSingleNode(path) as XmlElement;

@@ -41,11 +41,5 @@ namespace UnityEngine.AI
             get { return _mask; }
             set { _mask = value; }
         }
-
-        public bool hit
-        {
-            get { return _hit; }
-            set { _hit = value; }
-        }
     }
 }

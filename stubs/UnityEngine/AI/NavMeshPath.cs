@@ -10,11 +10,6 @@ namespace UnityEngine.AI
         {
             get { return (Vector3[])_corners.Clone(); }
         }
-
-        public NavMeshPathStatus status
-        {
-            get { return _status; }
-        }
     }
 
     public enum NavMeshPathStatus

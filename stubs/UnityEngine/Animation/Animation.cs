@@ -14,11 +14,6 @@ namespace UnityEngine
 
         public AnimationClip clip { get; set; }
 
-        public bool isPlaying
-        {
-            get { return _playing; }
-        }
-
         public bool Play(string animation, PlayMode mode)
         {
             if (clip == null || clip.name != animation)

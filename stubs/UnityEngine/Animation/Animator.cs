@@ -130,11 +130,6 @@ namespace UnityEngine
             return hash;
         }
 
-        public bool GetBool(string name)
-        {
-            return GetBool(StringToHash(name));
-        }
-
         public bool GetBool(int id)
         {
             var parameter = Access(id, AnimatorControllerParameterType.Bool, false);
@@ -180,20 +175,10 @@ namespace UnityEngine
             }
         }
 
-        public int GetInteger(string name)
-        {
-            return GetInteger(StringToHash(name));
-        }
-
         public int GetInteger(int id)
         {
             var parameter = Access(id, AnimatorControllerParameterType.Int, false);
             return parameter == null ? 0 : parameter.IntValue;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            SetInteger(StringToHash(name), value);
         }
 
         public void SetInteger(int id, int value)

@@ -62,11 +62,6 @@ namespace UnityEngine
             return _scenePaths.ToArray();
         }
 
-        public Object LoadAsset(string name)
-        {
-            return LoadAsset(name, typeof(Object));
-        }
-
         public T LoadAsset<T>(string name) where T : Object
         {
             return (T)LoadAsset(name, typeof(T));
@@ -94,11 +89,6 @@ namespace UnityEngine
             }
         }
 
-        public AssetBundleRequest LoadAssetAsync(string name)
-        {
-            return LoadAssetAsync(name, typeof(Object));
-        }
-
         public AssetBundleRequest LoadAssetAsync<T>(string name)
         {
             return LoadAssetAsync(name, typeof(T));
@@ -117,11 +107,6 @@ namespace UnityEngine
         public Object[] LoadAllAssets()
         {
             return LoadAllAssets(typeof(Object));
-        }
-
-        public T[] LoadAllAssets<T>() where T : Object
-        {
-            return LoadAllAssets(typeof(T)).Cast<T>().ToArray();
         }
 
         public Object[] LoadAllAssets(Type type)

@@ -10,11 +10,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static T Load<T>(string path) where T : Object
         {
             return (T)Load(path, typeof(T));

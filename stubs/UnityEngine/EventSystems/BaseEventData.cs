@@ -9,11 +9,5 @@ namespace UnityEngine.EventSystems
         {
             _eventSystem = eventSystem;
         }
-
-        public GameObject selectedObject
-        {
-            get { return _eventSystem.currentSelectedGameObject; }
-            set { _eventSystem.SetSelectedGameObject(value, this); }
-        }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
     {
         private static readonly List<EventSystem> _eventSystems = new List<EventSystem>();
 
-        private GameObject _firstSelected;
         private bool _sendNavigationEvents = true;
 
         [NonSerialized]
@@ -32,12 +31,6 @@ namespace UnityEngine.EventSystems
         {
             get { return _sendNavigationEvents; }
             set { _sendNavigationEvents = value; }
-        }
-
-        public GameObject firstSelectedGameObject
-        {
-            get { return _firstSelected; }
-            set { _firstSelected = value; }
         }
 
         public GameObject currentSelectedGameObject
@@ -106,8 +99,7 @@ namespace UnityEngine.EventSystems
                 return;
             }
             _moduleActivated = true;
-            var toSelect = _currentSelected != null ? _currentSelected : _firstSelected;
-            SetSelectedGameObject(toSelect);
+            SetSelectedGameObject(_currentSelected);
         }
     }
 }

@@ -19,11 +19,6 @@ namespace UnityEngine
             get { return FromInput(); }
         }
 
-        public EventType type
-        {
-            get { return _type; }
-        }
-
         public KeyCode keyCode
         {
             get { return _keyCode; }

@@ -26,16 +26,6 @@ namespace UnityEngine
 
         public int length { get { return _keys.Count; } }
 
-        public Keyframe this[int index]
-        {
-            get { return _keys[index]; }
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
-        }
-
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             if (timeStart == timeEnd)
@@ -73,18 +63,6 @@ namespace UnityEngine
             }
             _keys.Insert(index, key);
             return index;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            _keys.RemoveAt(index);
-            var result = AddKey(key);
-            return result;
-        }
-
-        public void RemoveKey(int index)
-        {
-            _keys.RemoveAt(index);
         }
 
         public float Evaluate(float time)

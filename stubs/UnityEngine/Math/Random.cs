@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Random, Unity's xorshift128 generator with its ranges and shapes.
+// Stand-in for the Unity engine: Random, Unity's xorshift128 generator with its ranges.
 using System;
 
 namespace UnityEngine
@@ -15,7 +15,6 @@ namespace UnityEngine
         }
 
         private static State _state = Seeded(unchecked((uint)Environment.TickCount ^ (uint)Guid.NewGuid().GetHashCode()));
-        private static int _seed;
 
         private static State Seeded(uint seed)
         {
@@ -46,25 +45,6 @@ namespace UnityEngine
             return (NextUInt() & 0x007FFFFFu) * (1f / 8388607f);
         }
 
-        public static void InitState(int seed)
-        {
-            _seed = seed;
-            _state = Seeded(unchecked((uint)seed));
-        }
-
-        [Obsolete("Deprecated. Use InitState() function or Random.state property instead.")]
-        public static int seed
-        {
-            get { return _seed; }
-            set { InitState(value); }
-        }
-
-        public static State state
-        {
-            get { return _state; }
-            set { _state = value; }
-        }
-
         public static float value { get { return NextFloat(); } }
 
         public static float Range(float min, float max)
@@ -86,55 +66,6 @@ namespace UnityEngine
                 return unchecked(min - (int)(NextUInt() % dif));
             }
             return min;
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                var z = Range(-1f, 1f);
-                var angle = Range(0f, 2f * Mathf.PI);
-                var r = (float)Math.Sqrt(1f - z * z);
-                return new Vector3(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle), z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                var direction = onUnitSphere;
-                return direction * (float)Math.Pow(NextFloat(), 1.0 / 3.0);
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                var angle = Range(0f, 2f * Mathf.PI);
-                var radius = (float)Math.Sqrt(NextFloat());
-                return new Vector2(radius * (float)Math.Cos(angle), radius * (float)Math.Sin(angle));
-            }
-        }
-
-        public static Quaternion rotation
-        {
-            get { return rotationUniform; }
-        }
-
-        public static Quaternion rotationUniform
-        {
-            get
-            {
-                // Shoemake's uniform random rotation
-                var u1 = NextFloat();
-                var u2 = Range(0f, 2f * Mathf.PI);
-                var u3 = Range(0f, 2f * Mathf.PI);
-                var a = (float)Math.Sqrt(1f - u1);
-                var b = (float)Math.Sqrt(u1);
-                return Quaternion.Normalize(new Quaternion(a * (float)Math.Sin(u2), a * (float)Math.Cos(u2), b * (float)Math.Sin(u3), b * (float)Math.Cos(u3)));
-            }
         }
     }
 }

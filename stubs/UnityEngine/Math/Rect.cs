@@ -18,24 +18,6 @@ namespace UnityEngine
             _height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-        {
-            _xMin = position.x;
-            _yMin = position.y;
-            _width = size.x;
-            _height = size.y;
-        }
-
-        public Rect(Rect source)
-        {
-            _xMin = source._xMin;
-            _yMin = source._yMin;
-            _width = source._width;
-            _height = source._height;
-        }
-
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
         public float x
         {
             get { return _xMin; }
@@ -58,16 +40,6 @@ namespace UnityEngine
         {
             get { return _height; }
             set { _height = value; }
-        }
-
-        public Vector2 position
-        {
-            get { return new Vector2(_xMin, _yMin); }
-            set
-            {
-                _xMin = value.x;
-                _yMin = value.y;
-            }
         }
 
         public Vector2 size
@@ -142,83 +114,6 @@ namespace UnityEngine
         {
             get { return _yMin + _height; }
             set { _height = value - _yMin; }
-        }
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-        {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
-
-        public void Set(float x, float y, float width, float height)
-        {
-            _xMin = x;
-            _yMin = y;
-            _width = width;
-            _height = height;
-        }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            return Contains(new Vector2(point.x, point.y));
-        }
-
-        public bool Contains(Vector3 point, bool allowInverse)
-        {
-            if (!allowInverse)
-            {
-                return Contains(point);
-            }
-            var xAxis = (_width < 0f && point.x <= _xMin && point.x > _xMin + _width) || (_width >= 0f && point.x >= _xMin && point.x < _xMin + _width);
-            var yAxis = (_height < 0f && point.y <= _yMin && point.y > _yMin + _height) || (_height >= 0f && point.y >= _yMin && point.y < _yMin + _height);
-            return xAxis && yAxis;
-        }
-
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        }
-
-        public bool Overlaps(Rect other, bool allowInverse)
-        {
-            var self = this;
-            if (allowInverse)
-            {
-                self = OrderMinMax(self);
-                other = OrderMinMax(other);
-            }
-            return self.Overlaps(other);
-        }
-
-        private static Rect OrderMinMax(Rect rect)
-        {
-            if (rect.xMin > rect.xMax)
-            {
-                var temp = rect.xMin;
-                rect.xMin = rect.xMax;
-                rect.xMax = temp;
-            }
-            if (rect.yMin > rect.yMax)
-            {
-                var temp = rect.yMin;
-                rect.yMin = rect.yMax;
-                rect.yMax = temp;
-            }
-            return rect;
-        }
-
-        public static Vector2 NormalizedToPoint(Rect rectangle, Vector2 normalizedRectCoordinates)
-        {
-            return new Vector2(Mathf.Lerp(rectangle.x, rectangle.xMax, normalizedRectCoordinates.x), Mathf.Lerp(rectangle.y, rectangle.yMax, normalizedRectCoordinates.y));
-        }
-
-        public static Vector2 PointToNormalized(Rect rectangle, Vector2 point)
-        {
-            return new Vector2(Mathf.InverseLerp(rectangle.x, rectangle.xMax, point.x), Mathf.InverseLerp(rectangle.y, rectangle.yMax, point.y));
         }
 
         public static bool operator ==(Rect lhs, Rect rhs)

@@ -6,12 +6,6 @@ namespace UnityEngine
         private Vector3 _center = Vector3.zero;
         private Vector3 _size = Vector3.one;
 
-        public Vector3 center
-        {
-            get { return _center; }
-            set { _center = value; }
-        }
-
         public Vector3 size
         {
             get { return _size; }

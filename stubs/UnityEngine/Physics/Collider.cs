@@ -7,19 +7,7 @@ namespace UnityEngine
     {
         private bool _enabled = true;
 
-        public bool enabled
-        {
-            get { return _enabled; }
-            set { _enabled = value; }
-        }
-
         public bool isTrigger { get; set; }
-
-        // Empty when the collider is disabled or its object inactive, as in Unity.
-        public Bounds bounds
-        {
-            get { return IsLive ? WorldBounds() : new Bounds(Vector3.zero, Vector3.zero); }
-        }
 
         internal bool IsLive
         {

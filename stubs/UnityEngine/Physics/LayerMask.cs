@@ -7,12 +7,6 @@ namespace UnityEngine
 
         private int _mask;
 
-        public int value
-        {
-            get { return _mask; }
-            set { _mask = value; }
-        }
-
         public static implicit operator int(LayerMask mask)
         {
             return mask._mask;

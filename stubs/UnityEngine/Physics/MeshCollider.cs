@@ -29,8 +29,6 @@ namespace UnityEngine
             }
         }
 
-        public bool convex { get; set; }
-
         internal override Bounds WorldBounds()
         {
             var mesh = sharedMesh;

@@ -22,12 +22,6 @@ namespace UnityEngine
             set { _point = value; }
         }
 
-        public Vector3 normal
-        {
-            get { return _normal; }
-            set { _normal = value; }
-        }
-
         public float distance
         {
             get { return _distance; }
@@ -37,11 +31,6 @@ namespace UnityEngine
         public Collider collider
         {
             get { return _collider; }
-        }
-
-        public Transform transform
-        {
-            get { return _collider == null ? null : _collider.transform; }
         }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         private float _fieldOfView = 60f;
         private float _nearClipPlane = 0.3f;
-        private float _farClipPlane = 1000f;
         private Rect _rect = new Rect(0f, 0f, 1f, 1f);
         private CameraClearFlags _clearFlags = CameraClearFlags.Skybox;
         private Color _backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0.019607844f);
@@ -44,12 +43,6 @@ namespace UnityEngine
         {
             get { return _nearClipPlane; }
             set { _nearClipPlane = value; }
-        }
-
-        public float farClipPlane
-        {
-            get { return _farClipPlane; }
-            set { _farClipPlane = value; }
         }
 
         public float aspect

@@ -7,16 +7,6 @@ namespace UnityEngine
     {
         private SphericalHarmonicsL2[] _bakedProbes;
 
-        internal LightProbes(int count)
-        {
-            _bakedProbes = new SphericalHarmonicsL2[count];
-        }
-
-        public int count
-        {
-            get { return _bakedProbes.Length; }
-        }
-
         public SphericalHarmonicsL2[] bakedProbes
         {
             get { return (SphericalHarmonicsL2[])_bakedProbes.Clone(); }

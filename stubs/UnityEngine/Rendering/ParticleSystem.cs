@@ -1,10 +1,9 @@
-// Stand-in for the Unity engine: ParticleSystem, which keeps its play state and module settings; no particle is simulated.
+// Stand-in for the Unity engine: ParticleSystem, which keeps its module settings; no particle is simulated.
 namespace UnityEngine
 {
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
-        private bool _isPlaying;
         private bool _emissionEnabled = true;
         private MinMaxCurve _rateOverTime = 10f;
         private SkinnedMeshRenderer _shapeSkinnedMeshRenderer;
@@ -16,12 +15,6 @@ namespace UnityEngine
             public MinMaxCurve(float constant)
             {
                 _constant = constant;
-            }
-
-            public float constant
-            {
-                get { return _constant; }
-                set { _constant = value; }
             }
 
             public static implicit operator MinMaxCurve(float constant)
@@ -79,21 +72,11 @@ namespace UnityEngine
             get { return new ShapeModule(this); }
         }
 
-        public bool isPlaying
-        {
-            get { return _isPlaying; }
-        }
-
-        // Plays this system and the particle systems below it, as Unity does by default.
+        // Played or emitted particles would be simulated and drawn; neither happens here.
         public void Play()
         {
-            foreach (var system in GetComponentsInChildren<ParticleSystem>(true))
-            {
-                system._isPlaying = true;
-            }
         }
 
-        // Emitted particles would be simulated and drawn; neither happens here.
         public void Emit(int count)
         {
         }

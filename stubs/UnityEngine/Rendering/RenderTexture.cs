@@ -37,11 +37,6 @@ namespace UnityEngine
 
         public static RenderTexture active { get; set; }
 
-        public int depth
-        {
-            get { return _depth; }
-        }
-
         public RenderTextureFormat format
         {
             get { return _format; }

@@ -27,15 +27,6 @@ namespace UnityEngine
             get { return _format; }
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            if (!CheckReadable() || _pixels.Length == 0)
-            {
-                return new Color(0f, 0f, 0f, 0f);
-            }
-            return _pixels[Wrap(y, _height) * _width + Wrap(x, _width)];
-        }
-
         public void SetPixel(int x, int y, Color color)
         {
             if (!CheckReadable() || _pixels.Length == 0)

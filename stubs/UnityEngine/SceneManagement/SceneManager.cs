@@ -25,50 +25,14 @@ namespace UnityEngine.SceneManagement
             get { return _handle; }
         }
 
-        public string name
-        {
-            get { return IsValid() ? SceneManager.Names[_handle] : null; }
-        }
-
-        public string path
-        {
-            get { return name; }
-        }
-
-        public int buildIndex
-        {
-            get { return IsValid() ? _handle - 1 : -1; }
-        }
-
         public bool isLoaded
         {
             get { return IsValid(); }
         }
 
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
-        }
-
         public bool IsValid()
         {
             return _handle > 0 && SceneManager.Names.ContainsKey(_handle);
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var self = this;
-            return PlayerLoop.GameObjects.Where(g => g.transform.parent == null && g.scene == self).ToArray();
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs)
-        {
-            return lhs._handle == rhs._handle;
-        }
-
-        public static bool operator !=(Scene lhs, Scene rhs)
-        {
-            return lhs._handle != rhs._handle;
         }
 
         public override bool Equals(object other)
@@ -92,8 +56,6 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-        public static event Action<Scene> sceneUnloaded;
-
         static SceneManager()
         {
             Reset();
@@ -113,11 +75,6 @@ namespace UnityEngine.SceneManagement
             EmptyScenes.Clear();
         }
 
-        public static int sceneCount
-        {
-            get { return Names.Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return _activeScene;
@@ -131,11 +88,6 @@ namespace UnityEngine.SceneManagement
             }
             _activeScene = scene;
             return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(Names.Keys.OrderBy(k => k).ElementAt(index));
         }
 
         public static Scene GetSceneByName(string name)
@@ -189,34 +141,6 @@ namespace UnityEngine.SceneManagement
             if (sceneLoaded != null)
             {
                 sceneLoaded(scene, mode);
-            }
-            return new AsyncOperation();
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            if (!scene.IsValid() || scene == _activeScene && Names.Count == 1)
-            {
-                Debug.LogError("Scene to unload is invalid");
-                return null;
-            }
-            foreach (var root in scene.GetRootGameObjects())
-            {
-                Object.Destroy(root);
-            }
-            Names.Remove(scene.handle);
-            if (scene == _activeScene)
-            {
-                _activeScene = new Scene(Names.Keys.Min());
-            }
-            if (sceneUnloaded != null)
-            {
-                sceneUnloaded(scene);
             }
             return new AsyncOperation();
         }

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         }
 
         private float _value;
-        private float _size = 0.2f;
         private int _numberOfSteps;
         private ScrollEvent _onValueChanged = new ScrollEvent();
 
@@ -29,12 +28,6 @@ namespace UnityEngine.UI
                 return stepped;
             }
             set { Set(value); }
-        }
-
-        public float size
-        {
-            get { return _size; }
-            set { _size = Mathf.Clamp01(value); }
         }
 
         public int numberOfSteps

@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 
         private float _minValue;
         private float _maxValue = 1f;
-        private bool _wholeNumbers;
         private float _value;
         private SliderEvent _onValueChanged = new SliderEvent();
 
@@ -44,29 +43,10 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get { return _wholeNumbers; }
-            set
-            {
-                if (_wholeNumbers != value)
-                {
-                    _wholeNumbers = value;
-                    Set(_value, true);
-                }
-            }
-        }
-
         public virtual float value
         {
-            get { return _wholeNumbers ? Mathf.Round(_value) : _value; }
+            get { return _value; }
             set { Set(value, true); }
-        }
-
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
         }
 
         public SliderEvent onValueChanged
@@ -76,8 +56,7 @@ namespace UnityEngine.UI
 
         private float ClampValue(float input)
         {
-            var newValue = Mathf.Clamp(input, minValue, maxValue);
-            return _wholeNumbers ? Mathf.Round(newValue) : newValue;
+            return Mathf.Clamp(input, minValue, maxValue);
         }
 
         protected virtual void Set(float input, bool sendCallback)

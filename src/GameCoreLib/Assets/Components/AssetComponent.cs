@@ -56,11 +56,6 @@ namespace GalsaNia.GameCoreLib.Assets.Components
             return int.TryParse(Get(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
         }
 
-        protected void SetInt(string name, int value)
-        {
-            Set(name, value.ToString(CultureInfo.InvariantCulture));
-        }
-
         protected float GetFloat(string name, float defaultValue = 0f)
         {
             float value;
@@ -91,11 +86,6 @@ namespace GalsaNia.GameCoreLib.Assets.Components
         protected List<string> GetList(string name)
         {
             return Get(name, string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToList();
-        }
-
-        protected void SetList(string name, IEnumerable<string> values)
-        {
-            Set(name, string.Join(",", values.ToArray()));
         }
 
         public override string ToString()
