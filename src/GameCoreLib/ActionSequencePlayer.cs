@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using GalsaNia.GameCoreLib.Assets;
-using GalsaNia.GameCoreLib.Assets.Components;
 using GalsaNia.GameCoreLib.Messages;
 using GalsaNia.GameCoreLib.Sequence;
 using GalsaNia.GameCoreLib.Sequence.Actions;

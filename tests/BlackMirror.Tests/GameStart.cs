@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using GalsaNia.BlackMirror;
-using GalsaNia.GameCoreLib;
 using UnityEngine;
 
 namespace BlackMirror.Tests

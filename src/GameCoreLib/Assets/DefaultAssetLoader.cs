@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using GalsaNia.GameCoreLib.Assets.Components;
 using GalsaNia.GameCoreLib.Jobs;
 using GalsaNia.GameCoreLib.Messages;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.GameCoreLib.Assets.Components;
 using GalsaNia.GameCoreLib.Sequence.Actions;
 using GalsaNia.GameCoreLib.Util;
 

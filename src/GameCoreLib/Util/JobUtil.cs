@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Text;
 using GalsaNia.GameCoreLib.Jobs;
 

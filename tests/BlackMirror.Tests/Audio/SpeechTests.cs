@@ -1,5 +1,4 @@
 using System;
-using GalsaNia.Audio;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
 using GalsaNia.Emotion;
 using GalsaNia.GameCoreLib;

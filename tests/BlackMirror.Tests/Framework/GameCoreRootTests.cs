@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using GalsaNia.BlackMirror;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Jobs;

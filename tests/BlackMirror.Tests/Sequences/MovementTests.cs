@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalsaNia.Animations;
-using GalsaNia.BlackMirror.Assets.Code.Scripts;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Assets;

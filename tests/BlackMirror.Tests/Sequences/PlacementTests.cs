@@ -1,5 +1,4 @@
 using System;
-using GalsaNia.BlackMirror.Assets.Code.Scripts;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Effects;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Util;
 using GalsaNia.GameCoreLib;

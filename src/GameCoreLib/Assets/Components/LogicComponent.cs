@@ -1,5 +1,3 @@
-using GalsaNia.GameCoreLib.GameComponents;
-
 namespace GalsaNia.GameCoreLib.Assets.Components
 {
     // The asset's logic: an event plays the sequence that the property "on.<event>" names.

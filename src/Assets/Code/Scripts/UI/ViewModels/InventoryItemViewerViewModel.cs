@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using GalsaNia.Audio;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Provider;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.ItemExamination.Rotators;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Picking;

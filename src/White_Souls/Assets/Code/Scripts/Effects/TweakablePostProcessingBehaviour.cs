@@ -1,5 +1,3 @@
-using UnityEngine;
-
 using UnityEngine.PostProcessing;
 
 namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Effects
