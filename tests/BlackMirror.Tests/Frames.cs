@@ -15,6 +15,15 @@ namespace BlackMirror.Tests
             }
         }
 
+        // The key goes down for a frame and up for the next.
+        public static void Press(KeyCode key)
+        {
+            UnityEngine.Input.SetKey(key, true);
+            Run(1);
+            UnityEngine.Input.SetKey(key, false);
+            Run(1);
+        }
+
         // Runs frames until the condition holds; fails after a few seconds of real time.
         public static void Until(Func<bool> condition)
         {

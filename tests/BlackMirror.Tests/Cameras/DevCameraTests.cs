@@ -11,14 +11,6 @@ namespace BlackMirror.Tests.Cameras
             PlayerLoop.Reset();
         }
 
-        private static void Press(KeyCode key)
-        {
-            UnityEngine.Input.SetKey(key, true);
-            Frames.Run(1);
-            UnityEngine.Input.SetKey(key, false);
-            Frames.Run(1);
-        }
-
         private static void AssertClose(Vector3 expected, Vector3 actual)
         {
             Assert.True((expected - actual).magnitude < 0.01f, "expected " + expected + " but was " + actual);
@@ -35,7 +27,7 @@ namespace BlackMirror.Tests.Cameras
             Frames.Run(30);
             UnityEngine.Input.SetKey(KeyCode.W, false);
             var flown = camera.transform.position;
-            Press(KeyCode.R);
+            Frames.Press(KeyCode.R);
 
             AssertClose(new Vector3(2f, 1f, 22f), flown);
             AssertClose(new Vector3(2f, 1f, -3f), camera.transform.position);
@@ -59,7 +51,7 @@ namespace BlackMirror.Tests.Cameras
             Frames.Run(12);
             UnityEngine.Input.SetKey(KeyCode.W, false);
 
-            Press(KeyCode.Q);
+            Frames.Press(KeyCode.Q);
             UnityEngine.Input.SetAxis("Zoom", 1f);
             Frames.Run(60);
 

@@ -26,14 +26,6 @@ namespace BlackMirror.Tests.Cameras
             PlayerLoop.Reset();
         }
 
-        private static void Press(KeyCode key)
-        {
-            UnityEngine.Input.SetKey(key, true);
-            Frames.Run(1);
-            UnityEngine.Input.SetKey(key, false);
-            Frames.Run(1);
-        }
-
         // The showroom scene (engine content, not shipped) with its camera and two light rigs.
         private static ShowroomBehaviour Showroom()
         {
@@ -60,17 +52,17 @@ namespace BlackMirror.Tests.Cameras
             showroom.AddObject(model);
             showroom.AddObject(model);
 
-            Press(KeyCode.PageDown);
+            Frames.Press(KeyCode.PageDown);
             var selectedAfterPageDown = showroom.SelectedObject.transform.position;
             var rigAfterPageDown = showroom.LightingSet[0].LightRig.transform.position;
-            Press(KeyCode.Delete);
+            Frames.Press(KeyCode.Delete);
             var cameraFocused = showroom.TargetCamera.transform.position;
             UnityEngine.Input.SetKey(KeyCode.Mouse1, true);
             UnityEngine.Input.SetKey(KeyCode.W, true);
             Frames.Run(30);
             UnityEngine.Input.SetKey(KeyCode.W, false);
             UnityEngine.Input.SetKey(KeyCode.Mouse1, false);
-            Press(KeyCode.F1);
+            Frames.Press(KeyCode.F1);
 
             Assert.Equal(Vector3.zero, selectedAfterPageDown);
             Assert.Equal(Vector3.zero, rigAfterPageDown);

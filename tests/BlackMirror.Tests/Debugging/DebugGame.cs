@@ -74,14 +74,6 @@ namespace BlackMirror.Tests.Debugging
             get { return Path.Combine(_folder, "home"); }
         }
 
-        public void Press(KeyCode key)
-        {
-            UnityEngine.Input.SetKey(key, true);
-            Frames.Run(1);
-            UnityEngine.Input.SetKey(key, false);
-            Frames.Run(1);
-        }
-
         public void StartGame(string snapshotId)
         {
             var snapshot = ServiceLocator.GetService<AssetPool>().GetComponentById<IGameSnapshotProviderComponent>(snapshotId);

@@ -38,7 +38,7 @@ namespace BlackMirror.Tests.Debugging
             Frames.Run(2);
             var hidden = _shown.Count;
 
-            _game.Press(KeyCode.F11);
+            Frames.Press(KeyCode.F11);
             var pages = new Dictionary<string, List<string>>();
             // more presses of the next-mode button than there are modes: the paging goes round
             for (var i = 0; i < 20; i++)
@@ -46,9 +46,9 @@ namespace BlackMirror.Tests.Debugging
                 _shown.Clear();
                 Frames.Run(1);
                 pages[_shown[_shown.IndexOf(">") + 1]] = _shown.ToList();
-                _game.Press(KeyCode.JoystickButton5);
+                Frames.Press(KeyCode.JoystickButton5);
             }
-            _game.Press(KeyCode.F11);
+            Frames.Press(KeyCode.F11);
             _shown.Clear();
             Frames.Run(2);
 

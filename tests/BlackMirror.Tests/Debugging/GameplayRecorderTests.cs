@@ -38,7 +38,7 @@ namespace BlackMirror.Tests.Debugging
             key.Properties["Found"] = "true";
             control.Interact("use", key.GetComponent<IInteractionComponent>());
 
-            _game.Press(KeyCode.F12);
+            Frames.Press(KeyCode.F12);
             var folder = Directory.GetDirectories(Path.Combine(_game.HomeFolder, "Documents", "BlackMirror", "snapshots")).Single();
             XElement records;
             using (var zip = ZipFile.Read(Path.Combine(folder, "gameplay.rec")))
@@ -48,7 +48,7 @@ namespace BlackMirror.Tests.Debugging
             }
             // Return with no description closes the snapshot and resumes the game
             Frames.Run(6);
-            _game.Press(KeyCode.Return);
+            Frames.Press(KeyCode.Return);
             var recorder = ServiceLocator.GetService<IGameplayRecorder>();
             recorder.RevertTo(recorder.Records.Last());
             Frames.Until(() => control.MaySave);

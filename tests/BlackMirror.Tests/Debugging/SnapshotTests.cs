@@ -32,7 +32,7 @@ namespace BlackMirror.Tests.Debugging
             Directory.CreateDirectory(Path.GetDirectoryName(playerLog));
             File.WriteAllText(playerLog, "the player's log");
 
-            _game.Press(KeyCode.F12);
+            Frames.Press(KeyCode.F12);
             var folder = Directory.GetDirectories(Path.Combine(_game.HomeFolder, "Documents", "BlackMirror", "snapshots")).Single();
             var files = Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal).ToList();
             var pausedTimeScale = Time.timeScale;
@@ -47,7 +47,7 @@ namespace BlackMirror.Tests.Debugging
             Frames.Run(6);
             UnityEngine.Input.inputString = "the key is gone";
             Frames.Run(1);
-            _game.Press(KeyCode.Return);
+            Frames.Press(KeyCode.Return);
             var snapshot = XDocument.Load(Path.Combine(folder, "snapshot.xml")).Root;
 
             Assert.Equal(new[] { "connections.log", "gameplay.rec", "gamestate.zip", "screenshot.png", "unity.log" }, files);

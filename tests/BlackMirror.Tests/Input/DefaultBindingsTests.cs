@@ -38,7 +38,7 @@ namespace BlackMirror.Tests.Input
             _pad = ReInput.controllers.AddJoystick("Pad", Guid.NewGuid());
             Frames.Run(1);
 
-            InputScene.Press(KeyCode.LeftArrow);
+            Frames.Press(KeyCode.LeftArrow);
             var typeAfterKeyboard = input.InputType;
             _pad.SetAxis("LeftStickX", -1f);
             Frames.Run(2);

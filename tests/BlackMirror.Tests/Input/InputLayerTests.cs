@@ -55,7 +55,7 @@ namespace BlackMirror.Tests.Input
             popup.Push();
             Frames.Run(1);
 
-            InputScene.Press(KeyCode.Escape);
+            Frames.Press(KeyCode.Escape);
             UnityEngine.Input.SetKey(KeyCode.D, true);
             Frames.Run(1);
 

@@ -83,15 +83,6 @@ namespace BlackMirror.Tests.Input
             return screen;
         }
 
-        // The key goes down for a frame and up for the next.
-        public static void Press(KeyCode key)
-        {
-            UnityEngine.Input.SetKey(key, true);
-            Frames.Run(1);
-            UnityEngine.Input.SetKey(key, false);
-            Frames.Run(1);
-        }
-
         // A left button pointer event on the button, as the event system sends it to the handlers on its object.
         public static void Pointer<T>(Button button, Action<T, PointerEventData> send) where T : IEventSystemHandler
         {

@@ -56,7 +56,7 @@ namespace BlackMirror.Tests.Input
 
         private string PressAndReadNotification(KeyCode key)
         {
-            InputScene.Press(key);
+            Frames.Press(key);
             return _gui.GetComponentInChildren<NotificationViewModel>(true).Description;
         }
 
@@ -73,7 +73,7 @@ namespace BlackMirror.Tests.Input
             InputScene.Pointer<IPointerClickHandler>(inventory.Button, (target, data) => target.OnPointerClick(data));
             Frames.Run(2);
             var report = PressAndReadNotification(KeyCode.J);
-            InputScene.Press(KeyCode.Return);
+            Frames.Press(KeyCode.Return);
 
             Assert.Equal("Button assignment conflicts: ToggleDiary", report);
             Assert.Equal("J", inventory.Label.text);
@@ -97,7 +97,7 @@ namespace BlackMirror.Tests.Input
             InputScene.Pointer<IPointerClickHandler>(zoom.NegativeAxisButton, (target, data) => target.OnPointerClick(data));
             Frames.Run(2);
             var report = PressAndReadNotification(KeyCode.W);
-            InputScene.Press(KeyCode.Return);
+            Frames.Press(KeyCode.Return);
             UnityEngine.Input.SetKey(KeyCode.W, true);
             Frames.Run(1);
 

@@ -144,15 +144,6 @@ namespace BlackMirror.Tests.Screens
             Frames.Run(1);
         }
 
-        // The key goes down for a frame and up for the next.
-        public static void Press(KeyCode key)
-        {
-            UnityEngine.Input.SetKey(key, true);
-            Frames.Run(1);
-            UnityEngine.Input.SetKey(key, false);
-            Frames.Run(1);
-        }
-
         // A left click on the object, as the event system sends it to its handlers.
         public static void Click(Component target)
         {

@@ -62,7 +62,7 @@ namespace BlackMirror.Tests.Screens
             ServiceLocator.GetService<IDialogView>().ShowOptions(new[] { Component<IDialogTopicComponent>("top_leave"), Component<IDialogTopicComponent>("top_stay") });
             Frames.Run(1);
             var offered = dialog.InteractionList.Elements.Select(e => e.Action + ": " + e.Widget.ContentLabel.text).ToList();
-            Gui.Press(KeyCode.Alpha1);
+            Frames.Press(KeyCode.Alpha1);
             Frames.Until(() => intro.gameObject.activeSelf);
             var view = ServiceLocator.GetService<ISpokenTextView>();
             view.ShowSpokenText(Component<ISpokenTextComponent>("spk_thoughts"));

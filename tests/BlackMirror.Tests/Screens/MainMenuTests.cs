@@ -50,7 +50,7 @@ namespace BlackMirror.Tests.Screens
             gui.Until("MainMenu.NewGame");
             var offered = newGame.ChapterButtons.Select(b => b.interactable).ToList();
             Gui.Click(newGame.ChapterButtons[2]);
-            Gui.Press(KeyCode.Return);
+            Frames.Press(KeyCode.Return);
             gui.Until("Ingame");
 
             Assert.Equal(new[] { true, false, true, false, false }, offered);
@@ -69,11 +69,11 @@ namespace BlackMirror.Tests.Screens
             Gui.Logic(Chapters);
             gui.Play("snap_chapter1");
 
-            Gui.Press(KeyCode.Q);
+            Frames.Press(KeyCode.Q);
             gui.Until("Notebook.Questlog");
-            Gui.Press(KeyCode.Q);
+            Frames.Press(KeyCode.Q);
             gui.Until("Ingame");
-            Gui.Press(KeyCode.M);
+            Frames.Press(KeyCode.M);
             gui.Until("IngameMenu.List");
 
             Assert.True(header.IngameMenuButton.isOn);

@@ -34,7 +34,7 @@ namespace BlackMirror.Tests.Screens
             Gui.Click(Gui.MainMenuButton(mainMenu, "Controls"));
             gui.Until("MainMenu.Controls");
             var shownInControls = new[] { controls.gameObject.activeSelf, mainMenu.gameObject.activeSelf };
-            Gui.Press(KeyCode.Escape);
+            Frames.Press(KeyCode.Escape);
             gui.Until("MainMenu.List");
 
             Assert.Equal(new[] { true, false }, shownInControls);
@@ -58,7 +58,7 @@ namespace BlackMirror.Tests.Screens
             ServiceLocator.GetService<IGameControl>().GameOver("EndGCDemo");
             gui.Until("EndGCDemo");
             var endScreenShown = endScreen.gameObject.activeSelf;
-            Gui.Press(KeyCode.Escape);
+            Frames.Press(KeyCode.Escape);
             gui.Until("MainMenu.List");
 
             Assert.IsType<KioskMenuStateMachine>(gui.Menu);

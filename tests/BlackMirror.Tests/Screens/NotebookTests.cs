@@ -66,7 +66,7 @@ namespace BlackMirror.Tests.Screens
             Gui.Logic(Logic);
             gui.Play("snap_new");
 
-            Gui.Press(KeyCode.I);
+            Frames.Press(KeyCode.I);
             gui.Until("Inventory.List");
             var items = inventory.InventoryButtonParent.GetComponentsInChildren<InventoryItemWidget>().Select(w => w.Name).ToList();
             Gui.Click(inventory.ItemButtonAssets.Keys.Single(b => b.name == "itm_key"));
@@ -76,15 +76,15 @@ namespace BlackMirror.Tests.Screens
             gui.Until("Inventory.List");
             Gui.Click(inventory.CloseButton);
             gui.Until("Ingame");
-            Gui.Press(KeyCode.J);
+            Frames.Press(KeyCode.J);
             gui.Until("Notebook.Diary");
             var diaryTab = header.DiaryButton.isOn;
-            Gui.Press(KeyCode.Return);
+            Frames.Press(KeyCode.Return);
             gui.Until("Notebook.DiaryEntry");
             var entry = entryViewer.WidgetParent.GetComponentInChildren<Text>().text;
             Gui.Click(entryViewer.CloseButton);
             gui.Until("Notebook.Diary");
-            Gui.Press(KeyCode.Tab);
+            Frames.Press(KeyCode.Tab);
             gui.Until("Notebook.Questlog");
             var quests = questlog.ListConfig.LayoutGroup.GetComponentsInChildren<QuestlogEntryWidget>().Select(w => w.Text).ToList();
 

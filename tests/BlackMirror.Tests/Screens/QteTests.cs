@@ -55,7 +55,7 @@ namespace BlackMirror.Tests.Screens
             view.ShowQTEStage(QTEType.SinglePress, Stage("qte_door"));
             Frames.Run(1);
             // the left mouse button is QTE button A
-            Gui.Press(KeyCode.Mouse0);
+            Frames.Press(KeyCode.Mouse0);
             Frames.Until(() => won.gameObject.activeSelf);
             var lingering = qte.WidgetParent.GetComponentInChildren<QTESinglePressWidget>() != null;
             view.ShowQTEStage(QTEType.ButtonMash, Stage("qte_rope"));

@@ -54,28 +54,28 @@ namespace BlackMirror.Tests.Screens
             Gui.Logic(Logic);
             gui.Play("snap_new");
 
-            Gui.Press(KeyCode.M);
+            Frames.Press(KeyCode.M);
             gui.Until("IngameMenu.List");
             Gui.Click(Gui.MainMenuButton(mainMenu, "SaveGame"));
             gui.Until("IngameMenu.SaveGame");
             var slots = Savegames(saveGame).Select(b => b.GetComponent<SavegameWidget>().Title).ToList();
             Gui.Click(Savegames(saveGame)[0]);
             gui.Until("Ingame");
-            Gui.Press(KeyCode.M);
+            Frames.Press(KeyCode.M);
             gui.Until("IngameMenu.List");
             Gui.Click(Gui.MainMenuButton(mainMenu, "LoadGame"));
             gui.Until("IngameMenu.LoadGame");
             var listed = Savegames(loadGame).Select(b => b.GetComponent<SavegameWidget>().Title).ToList();
             Gui.Click(Savegames(loadGame)[0]);
-            Gui.Press(KeyCode.Return);
+            Frames.Press(KeyCode.Return);
             gui.Until("Ingame");
             var progress = indicator.ProgressLabel.text;
-            Gui.Press(KeyCode.M);
+            Frames.Press(KeyCode.M);
             gui.Until("IngameMenu.List");
             Gui.Click(Gui.MainMenuButton(mainMenu, "LoadGame"));
             gui.Until("IngameMenu.LoadGame");
-            Gui.Press(KeyCode.Home);
-            Gui.Press(KeyCode.Return);
+            Frames.Press(KeyCode.Home);
+            Frames.Press(KeyCode.Return);
 
             Assert.Equal(new[] { "New Savegame" }, slots);
             Assert.Equal("Saving", saving.GetComponentInChildren<Text>(true).text);

@@ -35,10 +35,10 @@ namespace BlackMirror.Tests.Screens
             Frames.Until(() => fader.FullScreenImage.color == Color.black);
             gui.Until("Ingame");
             var faded = fader.FullScreenImage.color;
-            Gui.Press(KeyCode.M);
+            Frames.Press(KeyCode.M);
             gui.Until("IngameMenu.List");
             var inMenu = vr.VRUICamera.enabled + " " + vr.VRUICamera.clearFlags + " " + vr.GameCamera.GetComponent<BlurOptimized>().enabled;
-            Gui.Press(KeyCode.M);
+            Frames.Press(KeyCode.M);
             gui.Until("Ingame");
 
             Assert.True(vrHint.gameObject.activeSelf);

@@ -43,8 +43,8 @@ namespace BlackMirror.Tests.Screens
             gui.Until("MainMenu.Settings");
             var audio = settings.AudioSettingsContainer.GetComponentsInChildren<AbstractSettingWidget>().Select(w => w.SettingName).ToList();
             var quality = settings.QualitySettingsContainer.GetComponentsInChildren<AbstractSettingWidget>().Select(w => w.GetType().Name).ToList();
-            Gui.Press(KeyCode.RightArrow);
-            Gui.Press(KeyCode.Return);
+            Frames.Press(KeyCode.RightArrow);
+            Frames.Press(KeyCode.Return);
             gui.Until("MainMenu.List");
 
             Assert.Equal(new[] { "vol_master", "vol_music", "vol_speech", "vol_sfx" }, audio.Take(4));

@@ -95,28 +95,11 @@ namespace BlackMirror.Tests.Sequences
             return prefab;
         }
 
-        // A silent mono 16 bit wave file of the given length.
+        // A silent wave file of the given length.
         private static void Write(string file, float seconds)
         {
-            const int rate = 8000;
-            var samples = (int)(rate * seconds);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            using (var writer = new BinaryWriter(File.Create(file)))
-            {
-                writer.Write("RIFF".ToCharArray());
-                writer.Write(36 + samples * 2);
-                writer.Write("WAVEfmt ".ToCharArray());
-                writer.Write(16);
-                writer.Write((short)1);
-                writer.Write((short)1);
-                writer.Write(rate);
-                writer.Write(rate * 2);
-                writer.Write((short)2);
-                writer.Write((short)16);
-                writer.Write("data".ToCharArray());
-                writer.Write(samples * 2);
-                writer.Write(new byte[samples * 2]);
-            }
+            File.WriteAllBytes(file, Audio.AudioGame.Wav(seconds, 0f));
         }
     }
 }

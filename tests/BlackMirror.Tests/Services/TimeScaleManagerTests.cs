@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
 using GalsaNia.Audio;
 using GalsaNia.BlackMirror.Assets.Code.Scripts;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
@@ -57,26 +55,9 @@ namespace BlackMirror.Tests.Services
             Assert.False(pauses.Last());
         }
 
-        // A silent clip: the header of a mono 8-bit wave file at 8 kHz and its samples.
         private static AudioClip Clip(float seconds)
         {
-            var samples = (int)(seconds * 8000);
-            var stream = new MemoryStream();
-            var writer = new BinaryWriter(stream);
-            writer.Write(Encoding.ASCII.GetBytes("RIFF"));
-            writer.Write(36 + samples);
-            writer.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            writer.Write(16);
-            writer.Write((short)1);
-            writer.Write((short)1);
-            writer.Write(8000);
-            writer.Write(8000);
-            writer.Write((short)1);
-            writer.Write((short)8);
-            writer.Write(Encoding.ASCII.GetBytes("data"));
-            writer.Write(samples);
-            writer.Write(new byte[samples]);
-            return AudioClip.LoadWav("silence", stream.ToArray());
+            return AudioClip.LoadWav("silence", Audio.AudioGame.Wav(seconds, 0f));
         }
     }
 }
