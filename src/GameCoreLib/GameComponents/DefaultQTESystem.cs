@@ -1,8 +1,10 @@
 using GalsaNia.GameCoreLib.Assets;
+using GalsaNia.GameCoreLib.Assets.Components;
+using GalsaNia.GameCoreLib.Views;
 
 namespace GalsaNia.GameCoreLib.GameComponents
 {
-    // Hands the result of a QTE stage to the stage's logic as the event "stage.Success" or "stage.Fail".
+    // Shows a QTE stage with the type its asset holds, and hands the result of a QTE stage to the stage's logic as the event "stage.Success" or "stage.Fail".
     public class DefaultQTESystem : IQTESystem
     {
         private readonly AssetPool _pool;
@@ -10,6 +12,12 @@ namespace GalsaNia.GameCoreLib.GameComponents
         public DefaultQTESystem(AssetPool pool)
         {
             _pool = pool;
+        }
+
+        public void StartStage(string stageId)
+        {
+            var stage = _pool.GetComponentById<IQTEStageComponent>(stageId);
+            ServiceLocator.GetService<IQTEStageView>().ShowQTEStage(stage.Type, stage);
         }
 
         public void FinishStage(string stageId, QTEResult result)

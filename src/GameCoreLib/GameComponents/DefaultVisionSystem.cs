@@ -25,6 +25,13 @@ namespace GalsaNia.GameCoreLib.GameComponents
             get { return _currentIntensity; }
         }
 
+        // Makes the vision current: its preview shows until it is started.
+        public void PreviewVision(IVisionComponent vision)
+        {
+            StopVision();
+            _currentVision = vision;
+        }
+
         public virtual void SetVisionStartIntensity(float intensity)
         {
             _currentIntensity = intensity;

@@ -2,6 +2,8 @@ namespace GalsaNia.GameCoreLib.GameComponents
 {
     public interface IQTESystem
     {
+        void StartStage(string stageId);
+
         void FinishStage(string stageId, QTEResult result);
     }
 }

@@ -9,5 +9,11 @@ namespace GalsaNia.GameCoreLib.GameComponents
         int CurrentHotspot { get; }
 
         void SetVisionStartIntensity(float intensity);
+
+        void PreviewVision(IVisionComponent vision);
+
+        void StartVision();
+
+        void StopVision(bool keepEffects = false);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Reflection;
 using GalsaNia.Animations;
 using GalsaNia.Audio;
 using GalsaNia.BlackMirror.Assets.Code.Scripts;
@@ -46,6 +45,8 @@ namespace BlackMirror.Tests.Cameras
   <asset id=""vhs_desk""><component type=""VisionHotspotComponent""/><property name=""ActivationTime"">10</property>
     <property name=""ActivationDuration"">8</property><property name=""SlowdownDuration"">8</property>
     <property name=""Timeout"">{0}</property><property name=""TimeoutSequence"">seq_caught</property></asset>
+  <asset id=""seq_vision""><component type=""SequenceComponent""/>
+    <property name=""Actions"">&lt;actions&gt;&lt;action type=""Vision"" Vision=""vis_study"" Mode=""Start""/&gt;&lt;/actions&gt;</property></asset>
   <asset id=""seq_caught""><component type=""SequenceComponent""/>
     <property name=""Actions"">&lt;actions&gt;&lt;action type=""Fade"" FadeOut=""true"" FadeTime=""0.5""/&gt;&lt;/actions&gt;</property></asset>
 </package>", timeout);
@@ -78,33 +79,17 @@ namespace BlackMirror.Tests.Cameras
             return hotspot.Beacon;
         }
 
-        // The audio-source prefab of the global audio settings and the vision's sounds are engine content, not shipped:
-        // the sounds are named, but their package is not there.
-        private static void VisionAudio()
+        // The audio-source prefab of the global audio settings is engine content, not shipped; the vision's sounds
+        // are named in the shipped settings, but their package is not there.
+        private static UnityVisionSystem StartVision()
         {
             var sounds = ServiceLocator.GetService<ISoundManager>();
-            Frames.Until(() => sounds.VisionModule != null);
             var prefab = new GameObject("DefaultAudioSource");
             prefab.AddComponent<AudioSource>();
             sounds.AudioSettings.AudioSourcePrefabs = new[] { prefab };
-            var settings = sounds.AudioSettings.VisionModule;
-            settings.VisionEnter = "sfx@vision_enter";
-            settings.VisionExit = "sfx@vision_exit";
-            settings.VisionLoop = "sfx@vision_loop";
-            settings.TimeoutLoop = "sfx@vision_timeout";
-            settings.BeaconSfx = "sfx@beacon";
-        }
-
-        // Nothing in the first commit chooses the vision that the system runs (its caller in the maker's logic is
-        // absent), so the test sets the one the logic would before starting it.
-        private static UnityVisionSystem StartVision(string visionId)
-        {
-            VisionAudio();
-            var vision = (UnityVisionSystem)ServiceLocator.GetService<IVisionSystem>();
-            typeof(DefaultVisionSystem).GetField("_currentVision", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(vision, ServiceLocator.GetService<AssetPool>().GetComponentById<IVisionComponent>(visionId));
-            vision.StartVision();
-            return vision;
+            ServiceLocator.GetService<ActionSequencePlayer>().PlaySequence(ServiceLocator.GetService<AssetPool>().GetComponentById<ISequenceComponent>("seq_vision"));
+            Frames.Run(1);
+            return (UnityVisionSystem)ServiceLocator.GetService<IVisionSystem>();
         }
 
         // The study with its camera, the ghost, the desk's hotspot and the player standing at it.
@@ -124,7 +109,7 @@ namespace BlackMirror.Tests.Cameras
         public void TheGhostSlowsDownWhileThePlayerStandsAtTheHotspotInItsTimeWindow()
         {
             var player = Study(100f);
-            StartVision("vis_study");
+            StartVision();
             var desk = ServiceLocator.GetService<AssetPool>().GetComponentById<IVisionHotspotComponent>("vhs_desk");
 
             Frames.Run(10);
@@ -148,7 +133,7 @@ namespace BlackMirror.Tests.Cameras
             _pad.SetAxis("LeftStickY", 0.5f);
             Frames.Run(1);
             _pad.SetAxis("LeftStickY", 0f);
-            var vision = StartVision("vis_study");
+            var vision = StartVision();
 
             Frames.Run(48);
             var rumble = _pad.vibrationLeftMotor;

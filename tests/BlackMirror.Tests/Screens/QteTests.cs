@@ -5,9 +5,6 @@ using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.Assets;
-using GalsaNia.GameCoreLib.Assets.Components;
-using GalsaNia.GameCoreLib.GameComponents;
-using GalsaNia.GameCoreLib.Views;
 using UnityEngine;
 using Xunit;
 
@@ -20,7 +17,9 @@ namespace BlackMirror.Tests.Screens
   <asset id=""cls_desk""><component type=""ContextProvider""/><property name=""Layer"">closeup</property></asset>
   <asset id=""snap_new""><component type=""GameSnapshotProvider""/><property name=""Contexts"">cls_desk</property></asset>
   <asset id=""qte_door""><component type=""QTEStageComponent""/><component type=""LogicComponent""/><property name=""PreferredDuration"">2</property><property name=""CanFail"">true</property><property name=""on.stage.Success"">seq_won</property></asset>
-  <asset id=""qte_rope""><component type=""QTEStageComponent""/><component type=""LogicComponent""/><property name=""Difficulty"">Hard</property><property name=""PreferredDuration"">2</property><property name=""CanFail"">true</property><property name=""on.stage.Fail"">seq_lost</property></asset>
+  <asset id=""qte_rope""><component type=""QTEStageComponent""/><component type=""LogicComponent""/><property name=""Type"">ButtonMash</property><property name=""Difficulty"">Hard</property><property name=""PreferredDuration"">2</property><property name=""CanFail"">true</property><property name=""on.stage.Fail"">seq_lost</property></asset>
+  <asset id=""seq_door""><component type=""SequenceComponent""/><property name=""Actions""><![CDATA[<actions><action type=""QTEStage"" StageId=""qte_door""/></actions>]]></property></asset>
+  <asset id=""seq_rope""><component type=""SequenceComponent""/><property name=""Actions""><![CDATA[<actions><action type=""QTEStage"" StageId=""qte_rope""/></actions>]]></property></asset>
   <asset id=""seq_won""><component type=""SequenceComponent""/><property name=""Actions""><![CDATA[<actions><action type=""ShowViewModel"" ViewModelId=""Won""/></actions>]]></property></asset>
   <asset id=""seq_lost""><component type=""SequenceComponent""/><property name=""Actions""><![CDATA[<actions><action type=""ShowViewModel"" ViewModelId=""Lost""/></actions>]]></property></asset>
 </package>";
@@ -30,9 +29,9 @@ namespace BlackMirror.Tests.Screens
             PlayerLoop.Reset();
         }
 
-        private static IQTEStageComponent Stage(string id)
+        private static void Play(string sequenceId)
         {
-            return ServiceLocator.GetService<AssetPool>().GetComponentById<IQTEStageComponent>(id);
+            ServiceLocator.GetService<ActionSequencePlayer>().PlaySequence(ServiceLocator.GetService<AssetPool>().GetComponentById<ISequenceComponent>(sequenceId));
         }
 
         [Fact]
@@ -50,15 +49,15 @@ namespace BlackMirror.Tests.Screens
             gui.Open();
             Gui.Logic(Logic);
             gui.Play("snap_new");
-            var view = ServiceLocator.GetService<IQTEStageView>();
 
-            view.ShowQTEStage(QTEType.SinglePress, Stage("qte_door"));
-            Frames.Run(1);
+            Play("seq_door");
+            Frames.Run(2);
             // the left mouse button is QTE button A
             Frames.Press(KeyCode.Mouse0);
             Frames.Until(() => won.gameObject.activeSelf);
             var lingering = qte.WidgetParent.GetComponentInChildren<QTESinglePressWidget>() != null;
-            view.ShowQTEStage(QTEType.ButtonMash, Stage("qte_rope"));
+            Play("seq_rope");
+            Frames.Until(() => qte.WidgetParent.GetComponentInChildren<QTEButtonMashWidget>() != null);
             var started = Time.time;
             Frames.Until(() => lost.gameObject.activeSelf);
 

@@ -5,6 +5,8 @@ namespace GalsaNia.GameCoreLib.Assets.Components
 {
     public interface IQTEStageComponent : IAssetComponent
     {
+        QTEType Type { get; }
+
         QTEInput Input { get; }
 
         QTEStageDifficulty Difficulty { get; }

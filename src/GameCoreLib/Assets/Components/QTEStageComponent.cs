@@ -5,6 +5,11 @@ namespace GalsaNia.GameCoreLib.Assets.Components
 {
     public class QTEStageComponent : AssetComponent, IQTEStageComponent
     {
+        public QTEType Type
+        {
+            get { return GetEnum("Type", QTEType.SinglePress); }
+        }
+
         public QTEInput Input
         {
             get { return GetEnum("Input", QTEInput.QTEA); }

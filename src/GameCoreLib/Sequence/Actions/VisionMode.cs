@@ -1,0 +1,9 @@
+namespace GalsaNia.GameCoreLib.Sequence.Actions
+{
+    public enum VisionMode
+    {
+        Preview,
+        Start,
+        Stop
+    }
+}
