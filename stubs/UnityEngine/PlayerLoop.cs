@@ -93,6 +93,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             AudioSettings.Reset();
+            Screen.Reset();
             SceneManagement.SceneManager.Reset();
         }
 

@@ -17,7 +17,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        private static Resolution _current = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        private static readonly Resolution Native = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        private static Resolution _current = Native;
 
         public static int width
         {
@@ -52,6 +53,12 @@ namespace UnityEngine
         {
             _current = new Resolution { width = width, height = height, refreshRate = preferredRefreshRate };
             fullScreen = fullscreen;
+        }
+
+        // A new player starts in the native resolution.
+        internal static void Reset()
+        {
+            _current = Native;
         }
     }
 }

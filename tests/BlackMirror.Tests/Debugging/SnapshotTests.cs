@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using GalsaNia.BlackMirror.Assets.Code.Scripts.UI;
+using GalsaNia.GameCoreLib;
 using Ionic.Zip;
 using UnityEngine;
 using Xunit;
@@ -54,6 +56,7 @@ namespace BlackMirror.Tests.Debugging
             Assert.Equal(0f, pausedTimeScale);
             Assert.Contains("Found=false", itemState);
             Assert.Equal("the key is gone", snapshot.Element("summary").Value);
+            Assert.Equal("1.2.3.4", ServiceLocator.GetService<IVersionView>().GetVersion());
             Assert.Equal(new[] { "cls_desk", "LinuxPlayer", "version_1.2.3", "build_4" }, snapshot.Element("labels").Elements("label").Select(l => l.Value));
             Assert.Equal(1f, Time.timeScale);
         }

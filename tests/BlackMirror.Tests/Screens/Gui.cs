@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using System.Reflection;
+using BlackMirror.Tests.Scenes;
 using GalsaNia.Audio;
 using GalsaNia.BlackMirror;
-using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Util;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels;
@@ -31,12 +31,19 @@ namespace BlackMirror.Tests.Screens
             "ContinueLastSave", "ContinueGame", "SaveGame", "LoadGame", "NewGame", "Extras", "Settings", "Controls", "Mappings", "Credits", "MainMenu", "QuitGame"
         };
 
+        private static SceneData _shippedData;
+
         private readonly GameObject _root;
 
-        // kiosk: the fair demo, which the host starts with "-kiosk" (a test host's command line can't carry it)
-        public Gui(string userFolder = null, bool kiosk = false)
+        // kiosk: the fair demo, which the host starts with "-kiosk" (a test host's command line can't carry it);
+        // data: a copy of the shipped data of the test's own, with the cutscene camera system
+        public Gui(string userFolder = null, bool kiosk = false, SceneData data = null)
         {
-            GameStart.Start(GameStart.DataFolder, userFolder ?? Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N")), () => GameRoot._kioskMode = kiosk);
+            if (data == null)
+            {
+                data = _shippedData ?? (_shippedData = WithCutsceneCameraSystem(new SceneData()));
+            }
+            GameStart.Start(data.Folder, userFolder ?? Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N")), () => GameRoot._kioskMode = kiosk);
             // the main menu's background scene and the scene a stopped game leaves are engine content as well: empty ones
             SceneManager.EmptyScenes.Add(MainMenuViewModel.MAIN_MENU_SCENE_NAME);
             SceneManager.EmptyScenes.Add("empty");
@@ -106,14 +113,22 @@ namespace BlackMirror.Tests.Screens
             return camera;
         }
 
-        // Runs the start until the main menu's list is shown. The start's last step, after the cutscene camera system
-        // (engine content, not shipped), announces the initialized root: done here, as GameRoot would.
+        // The cutscene camera system, which GameRoot's start instantiates from the root bundle, is engine content too.
+        public static SceneData WithCutsceneCameraSystem(SceneData data)
+        {
+            var system = new GameObject("CutsceneCameraSystem");
+            system.AddComponent<Camera>().enabled = false;
+            system.AddComponent<HxVolumetricCamera>();
+            data.SavePrefab("gamedata/root/CutsceneCameraSystem.prefab", system);
+            return data;
+        }
+
+        // Runs the start to its end, with the main menu's list shown.
         public void Open()
         {
-            Frames.Until(() => Menu.CurrentStateId == "MainMenu.List" && !Menu.InTransition);
+            Frames.Until(() => GameRoot.IsRootInitializted() && Menu.CurrentStateId == "MainMenu.List" && !Menu.InTransition);
             // the audio mixers are engine content as well: the sound manager gets a master group
             ((SoundManager)ServiceLocator.GetService<ISoundManager>()).AudioSettings.MasterGroup = new AudioMixerGroup(new AudioMixer("Master"), "Master");
-            ServiceLocator.GetService<IMessageBus>().Publish(new GameRootInitializedMessage(this));
             Frames.Run(1);
         }
 

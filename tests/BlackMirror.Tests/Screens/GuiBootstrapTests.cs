@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Assets.Code.Scripts.UI.Stylesheets;
+using BlackMirror.Tests.Audio;
+using BlackMirror.Tests.Scenes;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
+using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Util;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels;
@@ -17,9 +20,11 @@ namespace BlackMirror.Tests.Screens
     {
         private readonly string _userFolder = Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N"));
 
+        private readonly SceneData _data = Gui.WithCutsceneCameraSystem(new SceneData());
+
         public void Dispose()
         {
-            PlayerLoop.Reset();
+            _data.Dispose();
             Directory.Delete(_userFolder, true);
         }
 
@@ -28,7 +33,12 @@ namespace BlackMirror.Tests.Screens
         {
             Directory.CreateDirectory(_userFolder);
             File.WriteAllText(Path.Combine(_userFolder, "config.cfg"), "<config><setting key=\"gamma\">0.7</setting></config>");
-            var gui = new Gui(_userFolder);
+            // the menu's music is art, not shipped
+            Directory.CreateDirectory(Path.Combine(_data.Folder, "BlackMirror_Data", "Resources", "audio", "music"));
+            File.WriteAllBytes(Path.Combine(_data.Folder, "BlackMirror_Data", "Resources", "audio", "music", "bm_maintheme_demo.wav"), AudioGame.Wav(2f, 0.5f));
+            var gui = new Gui(_userFolder, false, _data);
+            var initialized = 0;
+            ServiceLocator.GetService<IMessageBus>().Subscribe<GameRootInitializedMessage>(m => initialized++);
             var controllerHint = gui.Add<OnlySpecificInputType>("ControllerHint");
             var sheet = ScriptableObject.CreateInstance<Stylesheet>();
             sheet.AddClass("title", StyleClassType.Text);
@@ -50,6 +60,9 @@ namespace BlackMirror.Tests.Screens
             Assert.False(controllerHint.gameObject.activeSelf);
             Assert.Equal(Color.red, copy.color);
             Assert.Same(gui.Root.transform, copy.transform.parent);
+            Assert.Equal(1, initialized);
+            Assert.Equal("bm_maintheme_demo", GameObject.Find("## music ##").GetComponent<AudioSource>().clip.name);
+            Assert.NotNull(GameObject.Find("CutsceneCameraSystem(Clone)"));
         }
     }
 }

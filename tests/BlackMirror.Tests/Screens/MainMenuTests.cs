@@ -4,6 +4,7 @@ using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Messages;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels;
+using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets;
 using GalsaNia.GameCoreLib;
 using GalsaNia.GameCoreLib.GameComponents;
 using UnityEngine;
@@ -78,6 +79,27 @@ namespace BlackMirror.Tests.Screens
 
             Assert.True(header.IngameMenuButton.isOn);
             Assert.False(header.QuestlogButton.isOn);
+        }
+
+        [Fact]
+        public void TheExtrasScreenOpensWithTheShippedArtGalleryAndShowsTheChosenImage()
+        {
+            var gui = new Gui();
+            var extras = gui.Screen<ExtrasScreenViewModel>("Extras");
+            var image = Gui.Child<ArtGalleryWidget>(extras.transform, "Image");
+            image.ImageId = "placeholder.png";
+            image.UnlockWithChapter = 1;
+            extras.ArtGallery = gui.Screen<ArtGalleryViewModel>("ArtGallery");
+            var mainMenu = gui.Root.GetComponentInChildren<MainMenuViewModel>(true);
+            gui.Open();
+
+            Gui.Click(Gui.MainMenuButton(mainMenu, "Extras"));
+            gui.Until("MainMenu.Extras");
+            Gui.Click(image.Button);
+            gui.Until("MainMenu.Extras.ArtGallery");
+
+            Assert.True(extras.ArtGallery.Image.enabled);
+            Assert.Equal(4, extras.ArtGallery.Image.texture.width);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using GalsaNia.Audio;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.Application;
@@ -7,6 +8,7 @@ using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.SettingWidgets;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels;
 using GalsaNia.GameCoreLib;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace BlackMirror.Tests.Screens
@@ -48,12 +50,39 @@ namespace BlackMirror.Tests.Screens
             gui.Until("MainMenu.List");
 
             Assert.Equal(new[] { "vol_master", "vol_music", "vol_speech", "vol_sfx" }, audio.Take(4));
-            Assert.Equal(new[] { "FloatScrollbarSettingWidget", "StringArraySettingWidget", "StringArraySettingWidget" }, quality.Take(3));
+            Assert.Equal(new[] { "StringArraySettingWidget", "FloatScrollbarSettingWidget", "StringArraySettingWidget" }, quality.Take(3));
             Assert.Equal(0.9f, float.Parse(config.GetSetting("vol_master").PersistentValue, CultureInfo.InvariantCulture), 3);
             float volume;
             ((SoundManager)ServiceLocator.GetService<ISoundManager>()).AudioSettings.MasterGroup.audioMixer.GetFloat(SoundManager.PARAM_VOL_MASTER, out volume);
             Assert.Equal(20f * Mathf.Log10(0.9f), volume, 3);
             Assert.False(settings.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheResolutionSettingOffersTheScreensResolutionsAndTheChosenOneIsSetAndKeptAfterARestart()
+        {
+            var userFolder = Path.Combine(Path.GetTempPath(), "bm-user-" + Guid.NewGuid().ToString("N"));
+            var gui = new Gui(userFolder);
+            var settings = SettingsScreen(gui);
+            var mainMenu = gui.Root.GetComponentInChildren<MainMenuViewModel>(true);
+            gui.Open();
+
+            Gui.Click(Gui.MainMenuButton(mainMenu, "Settings"));
+            gui.Until("MainMenu.Settings");
+            var resolution = settings.QualitySettingsContainer.GetComponentsInChildren<StringArraySettingWidget>().Single(w => w.SettingName == "gfx_resolution");
+            var offered = resolution.PossibleValues.ToList();
+            var current = resolution.CurrentValue;
+            ExecuteEvents.Execute<IPointerDownHandler>(resolution.gameObject, h => h.OnPointerDown(new PointerEventData(EventSystem.current)));
+            Frames.Press(KeyCode.Return);
+            gui.Until("MainMenu.List");
+            var chosen = Screen.currentResolution.ToString();
+            new Gui(userFolder).Open();
+
+            Assert.Equal(new[] { "1280 x 720 @ 60Hz", "1920 x 1080 @ 60Hz" }, offered);
+            Assert.Equal("1920 x 1080 @ 60Hz", current);
+            Assert.Equal("1280 x 720 @ 60Hz", chosen);
+            Assert.Equal(1280, Screen.width);
+            Directory.Delete(userFolder, true);
         }
 
         [Fact]

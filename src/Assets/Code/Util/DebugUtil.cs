@@ -19,10 +19,10 @@ namespace GalsaNia.BlackMirror.Assets.Code.Util
     {
         public enum DebugMode
         {
+            Version,
             Development,
             Qa,
             None,
-            Version,
             Editor
         }
 
@@ -209,7 +209,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Util
 
         private static void ReadVersion (out string version, out string build)
         {
-            string versionString = ServiceLocator.GetService<IGameControl> ().GameVersion;
+            string versionString = ServiceLocator.GetService<IVersionView> ().GetVersion ();
             if (!string.IsNullOrEmpty (versionString)) {
                 string firstToken = versionString.Split (' ').FirstOrDefault ();
                 if (!string.IsNullOrEmpty (firstToken)) {

@@ -45,6 +45,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI
             _resources = resources;
             _savegames = savegames;
             _config = config;
+            _config.RegisterSetting(new BaseConfigSetting("gfx_resolution", Screen.currentResolution.ToString(), GetResolutionStrings), SettingsCategory.Quality, 0);
 
             _bus.Subscribe<GameRootInitializedMessage>(OnGameRootInitialized);
             _bus.Subscribe<TextLocalizationChangedMessage>(OnLocaChanged);
