@@ -23,7 +23,7 @@ namespace BlackMirror.Tests.Input
         }
 
         [Fact]
-        public void DefaultBindingsDriveTheMenuAndThePadAfterTheKeyboardSwitchesTheInputType()
+        public void DefaultBindingsDriveTheMenuAndThePadStickSwitchesToTheControllerAndAMouseClickBackToClassic()
         {
             GameStart.Start();
             var input = ServiceLocator.GetService<IInputManager>();
@@ -39,9 +39,12 @@ namespace BlackMirror.Tests.Input
             Frames.Run(1);
 
             Frames.Press(KeyCode.LeftArrow);
-            var typeAfterKeyboard = input.InputType;
             _pad.SetAxis("LeftStickX", -1f);
             Frames.Run(2);
+            var typeAfterPad = input.InputType;
+            var cursorAfterPad = Cursor.visible + " " + Cursor.lockState;
+            _pad.SetAxis("LeftStickX", 0f);
+            Frames.Press(KeyCode.Mouse0);
 
             var submit = input.InputMapper.GetActionMapping(InputAction.UISubmit);
             var rotateCamera = input.InputMapper.GetAxisMapping(InputAxis.RotateCameraHorizontal);
@@ -51,11 +54,11 @@ namespace BlackMirror.Tests.Input
             Assert.Equal(new[] { "ScreenEdge X", "RightStickX(R)" }, rotateCamera.AssignedAxes.Select(i => i.ShortName));
             Assert.Empty(input.InputMapper.GetActionMapping(InputAction.DebugSkip).AssignedButtons);
             Assert.Equal(2, left);
-            Assert.Equal(InputType.Classic, typeAfterKeyboard);
-            Assert.Equal(InputType.Controller, input.InputType);
-            Assert.Equal(new[] { InputType.Controller }, types);
-            Assert.False(Cursor.visible);
-            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+            Assert.Equal(InputType.Controller, typeAfterPad);
+            Assert.Equal("False Locked", cursorAfterPad);
+            Assert.Equal(InputType.Classic, input.InputType);
+            Assert.Equal(new[] { InputType.Controller, InputType.Classic }, types);
+            Assert.True(Cursor.visible);
         }
 
         [Fact]
