@@ -15,7 +15,7 @@ namespace BlackMirror.Tests.Sequences
 <action type=""VisualState"" SceneObjectId=""obj_door"" VisualStateName=""open""/>
 <action type=""CameraAnimation"" SceneObjectId=""cam_cutscene"" AnimationName=""pan""/>";
 
-        private readonly SequenceStage _stage = new SequenceStage(SequenceStage.Sequence("seq_entrance", Actions));
+        private readonly SequenceStage _stage = new SequenceStage(SequenceStage.Sequence("seq_entrance", Actions), data => Scenery.Clips(data, "obj_door/rattle", "obj_door/opening", "cam_cutscene/pan"));
 
         public void Dispose()
         {
@@ -26,7 +26,6 @@ namespace BlackMirror.Tests.Sequences
         public void AnimationActionsEndWithTheirAnimationAndTheCameraAnimationOnceItStarts()
         {
             _stage.LoadLogic();
-            Scenery.ProvideClips();
             var opening = Scenery.Animation("opening");
             opening.TargetState = "open";
             var door = Scenery.Prop("obj_door", Vector3.zero);

@@ -33,7 +33,7 @@ namespace BlackMirror.Tests.Sequences
         private readonly SequenceStage _stage = new SequenceStage(
             SequenceStage.Sequence("seq_errand", Errand) + SequenceStage.Sequence("seq_wander", Wander)
             + SequenceStage.Sequence("seq_stroll", "<action type=\"MoveToPosition\" SceneObjectId=\"chr_david\" TargetId=\"pos_far\" UsedMoveType=\"Run\"/>")
-            + "<asset id=\"chr_anna\"><component type=\"SceneRepresentationComponent\"/></asset>");
+            + "<asset id=\"chr_anna\"><component type=\"SceneRepresentationComponent\"/></asset>", data => Scenery.Clips(data, "chr_david/sit", "chr_anna/lean"));
 
         public void Dispose()
         {
@@ -44,7 +44,6 @@ namespace BlackMirror.Tests.Sequences
         public void MovementActionsWalkTurnGrabAndRestrictTheCharactersAndEndWhenTheyArrive()
         {
             _stage.LoadLogic();
-            Scenery.ProvideClips();
             var david = Scenery.Identify(Scenery.Character("chr_david", Vector3.zero, Scenery.Animation("sit", new Vector3(0.6f, 0f, 0.9f), Quaternion.identity)), "chr_david");
             var anna = Scenery.Identify(Scenery.Character("chr_anna", new Vector3(2f, 0f, 0f), Scenery.Animation("lean", new Vector3(2.5f, 0f, 0.5f), Quaternion.identity)), "chr_anna");
             var chair = Scenery.Prop("pos_chair", new Vector3(0.6f, 0f, 0.3f));

@@ -1,21 +1,24 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using GalsaNia.Animations;
 using GalsaNia.Animations.Config;
 using GalsaNia.BlackMirror.Assets.Code.Scripts;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.AnimationControl;
 using GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl;
-using GalsaNia.GameCoreLib;
 using RootMotion.FinalIK;
 using UnityEngine;
 
 namespace BlackMirror.Tests.Sequences
 {
     // Scene objects as the game's scenes and prefabs hold them, built with the real components. Animator controllers
-    // and clips are engine content: the smallest ones are built here.
+    // are engine content: the smallest ones are built here.
     public static class Scenery
     {
-        private const float ClipLength = 0.5f;
+        private const string Manifest = @"{ ""m_Script"": ""GalsaNia.BlackMirror.ResourceSystem.ResourceManifest"",
+  ""Budgets"": [ { ""Name"": ""spawn"", ""Usage"": 1 } ],
+  ""Packages"": [ { ""Name"": ""animations"", ""BaseFolder"": """", ""BudgetName"": ""spawn"", ""LoadOnBoot"": true } ],
+  ""Scenes"": [], ""ScenePackages"": [] }";
 
         public static SceneObjectIdentifier Prop(string assetId, Vector3 position)
         {
@@ -78,6 +81,8 @@ namespace BlackMirror.Tests.Sequences
         public static AutoAnimationConfig Config(string actor, string state, params AutoAnimationAnimConfig[] animations)
         {
             var config = ScriptableObject.CreateInstance<AutoAnimationConfig>();
+            config.PackageName = "animations";
+            config.BaseResourceName = actor;
             config.Actor = actor;
             config.States = new List<AutoAnimationStateConfig> { new AutoAnimationStateConfig { Name = state, Animations = new List<AutoAnimationAnimConfig>(animations) } };
             return config;
@@ -111,33 +116,16 @@ namespace BlackMirror.Tests.Sequences
             return cape.AddComponent<Cloth>();
         }
 
-        // The animation clips are engine content that the stand-in can't load from a resource package, so clips made
-        // here are handed over where the program loads them.
-        public static void ProvideClips()
+        // The clips of the configs' animations ("<actor>/<name>", half a second each) in a package that the resource
+        // manager loads at the start.
+        public static void Clips(string data, params string[] clips)
         {
-            ServiceLocator.Instance.RegisterInstance<IAnimationResourceProvider>(new ClipProvider());
-        }
-
-        private class ClipProvider : IAnimationResourceProvider
-        {
-            public bool HasAnimation(AutoAnimationAnimConfig animation)
+            File.WriteAllText(Path.Combine(data, "gamedata", "root", "resources_manifest.asset"), Manifest);
+            foreach (var clip in clips)
             {
-                return true;
-            }
-
-            public AnimationClip GetAnimation(AutoAnimationAnimConfig animation)
-            {
-                return new AnimationClip(animation.Name, ClipLength);
-            }
-
-            public void LoadAnimationAsync(AutoAnimationAnimConfig animation, AnimationLoadedCallback onComplete)
-            {
-                onComplete(GetAnimation(animation));
-            }
-
-            public AudioClip GetAudio(AutoAnimationAnimConfig animation)
-            {
-                return null;
+                var file = Path.Combine(data, "gamedata", "spawn", "animations", clip + ".anim");
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, "{\"length\":0.5}");
             }
         }
     }
