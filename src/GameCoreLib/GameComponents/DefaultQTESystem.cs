@@ -4,7 +4,8 @@ using GalsaNia.GameCoreLib.Views;
 
 namespace GalsaNia.GameCoreLib.GameComponents
 {
-    // Shows a QTE stage with the type its asset holds, and hands the result of a QTE stage to the stage's logic as the event "stage.Success" or "stage.Fail".
+    // Shows a QTE stage with the type its asset holds, and hands its result to the stage's logic as the event
+    // "stage.Success" or "stage.Fail".
     public class DefaultQTESystem : IQTESystem
     {
         private readonly AssetPool _pool;
