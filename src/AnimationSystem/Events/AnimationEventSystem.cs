@@ -99,6 +99,12 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.AnimationSystem.Events
                 var normalizedTime = info.normalizedTime % 1;
                 if(normalizedTime != _trackedAnimations[animationId].normalizedTime)
                 {
+                    if (info.loop && info.normalizedTime >= 1 && normalizedTime < _trackedAnimations[animationId].normalizedTime)
+                    {
+                        _trackedAnimations[animationId].normalizedTime = 1;
+                        CheckForEvents(_trackedAnimations[animationId], animationOutfitter);
+                        _trackedAnimations[animationId].lastNormalizedTime = 0;
+                    }
                     _trackedAnimations[animationId].normalizedTime = normalizedTime;
                     if (normalizedTime == 0)
                     {

@@ -460,7 +460,8 @@ namespace UnityEngine
             {
                 return default(AnimatorStateInfo);
             }
-            return new AnimatorStateInfo(state.FullPathHash, state.ShortNameHash, state.NormalizedTime, LengthOf(state));
+            var clip = ClipOf(state);
+            return new AnimatorStateInfo(state.FullPathHash, state.ShortNameHash, state.NormalizedTime, LengthOf(state), clip != null && clip.wrapMode == WrapMode.Loop);
         }
 
         private AnimatorClipInfo[] ClipInfoOf(State state, float weight)

@@ -9,8 +9,9 @@ namespace UnityEngine
         private float _length;
         private float _speed;
         private float _speedMultiplier;
+        private bool _loop;
 
-        internal AnimatorStateInfo(int fullPathHash, int shortNameHash, float normalizedTime, float length)
+        internal AnimatorStateInfo(int fullPathHash, int shortNameHash, float normalizedTime, float length, bool loop = false)
         {
             _fullPathHash = fullPathHash;
             _shortNameHash = shortNameHash;
@@ -18,6 +19,7 @@ namespace UnityEngine
             _length = length;
             _speed = 1f;
             _speedMultiplier = 1f;
+            _loop = loop;
         }
 
         public int fullPathHash
@@ -33,6 +35,11 @@ namespace UnityEngine
         public float length
         {
             get { return _length; }
+        }
+
+        public bool loop
+        {
+            get { return _loop; }
         }
 
         public float speed

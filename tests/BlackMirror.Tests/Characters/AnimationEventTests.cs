@@ -57,5 +57,24 @@ namespace BlackMirror.Tests.Characters
             Assert.InRange(eventTime, 0.5f, 0.55f);
             Assert.Equal(new Vector3(2f, 1f, 0f), key.transform.position);
         }
+
+        [Fact]
+        public void LoopingAnimationPublishesTheEventsOnBothSidesOfItsLoopPoint()
+        {
+            _game.AddPackageFile("walk", "walk.xml", "<export><entity id=\"1\" systemname=\"walk\" type=\"animation\">"
+                + "<property key=\"StartFrame\" value=\"0\"/><property key=\"StopFrame\" value=\"20\"/></entity></export>");
+            _game.AddPackageFile("walk", "events.json", "{\"Entities\":["
+                + "{\"Id\":2,\"Name\":\"step_l\",\"RootTemplateName\":\"Event\",\"Referencing\":[1],\"Properties\":[{\"Name\":\"Frame\",\"Value\":\"1\"}]},"
+                + "{\"Id\":3,\"Name\":\"step_r\",\"RootTemplateName\":\"Event\",\"Referencing\":[1],\"Properties\":[{\"Name\":\"Frame\",\"Value\":\"19\"}]}]}");
+            _game.Start();
+            var events = new List<float>();
+            ServiceLocator.GetService<IMessageBus>().Subscribe<AnimationEventMessage>(m => events.Add(m.AnimationEvent.NormalizedTime));
+            var animations = ServiceLocator.GetService<IAnimationEventSystem>();
+
+            animations.CheckAnimationState(1, new AnimatorStateInfo(0, 0, 0.5f, 1f, true), null);
+            animations.CheckAnimationState(1, new AnimatorStateInfo(0, 0, 1.2f, 1f, true), null);
+
+            Assert.Equal(new[] { 0.05f, 0.95f, 0.05f }, events);
+        }
     }
 }
