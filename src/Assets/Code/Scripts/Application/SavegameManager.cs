@@ -260,6 +260,10 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Application
                     else
                     {
                         _menuStateMachine.StartTransition("SavingFinished");
+                        if (result != AbstractStorageModule.CreateResult.OK)
+                        {
+                            ShowErrorNotification(26, "loc_savegame_save_error", "The game could not be saved");
+                        }
                     }
                 });
             }
