@@ -32,6 +32,15 @@ namespace GalsaNia.Audio
 
                 rand += entry.chance;
             }
+            if (rand == 0 && _lastClip != null)
+            {
+                _lastClip = null;
+                foreach (AudioCollectionEntry entry in entries)
+                {
+                    if (entry.clip == null) continue;
+                    rand += entry.chance;
+                }
+            }
             rand = Random.Range(0.0f, rand);
             // no clip found
             if (rand == 0)
