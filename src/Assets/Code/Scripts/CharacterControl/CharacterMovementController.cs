@@ -646,7 +646,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl
                 _pathMovement.ConstrainToNavMeshFactor = _lastConstrainToNavMeshFactor;
             }
 
-            SetCallback( callback );
+            ExecuteCallback( MovementResult.Abort );
+            _callback = callback;
             _activeMovementController = _pathMovement;
             _pathMovement.Start( path, distanceThreshold );
         }
@@ -717,7 +718,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl
 
         public void TurnTo( Vector3 point, MovementCompleteCallback callback )
         {
-            SetCallback( callback );
+            ExecuteCallback( MovementResult.Abort );
+            _callback = callback;
             if ( _activeMovementController != null )
             {
                 _activeMovementController.Abort();
