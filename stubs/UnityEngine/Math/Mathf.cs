@@ -103,6 +103,16 @@ namespace UnityEngine
             return (int)Math.Round(f);
         }
 
+        public static int ClosestPowerOfTwo(int value)
+        {
+            var higher = 1;
+            while (higher < value)
+            {
+                higher *= 2;
+            }
+            return higher - value <= value - higher / 2 ? higher : higher / 2;
+        }
+
         public static float Sign(float f)
         {
             return f >= 0f ? 1f : -1f;

@@ -388,7 +388,7 @@ namespace GalsaNia.Emotion {
 		private float GetCurrentAudioLevel()
 		{
 			if (_currentSpeech != null && _currentSpeech.clip != null) {
-				int sampleCount = _currentSpeech.clip.frequency / 10; // 1/10 of a second
+				int sampleCount = Mathf.ClosestPowerOfTwo(_currentSpeech.clip.frequency / 10); // about 1/10 of a second
 				if (_sampleBuffer == null || _sampleBuffer.Length != sampleCount) {
 					_sampleBuffer = new float[sampleCount];
 				}
