@@ -67,7 +67,7 @@ namespace GalsaNia.Emotion
 			return mean;
 		}
 
-		public float Current { get { return GetValue(_recordings.Last().Time); } }
+		public float Current { get { return _recordings.Any() ? _recordings.Last().Value : 0; } }
 
 		public float Average { get { return GetMean(_recordings.First().Time, _recordings.Last().Time); } }
 
