@@ -113,7 +113,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Util
             go.transform.SetParent(parent.transform, false);
             var controller = go.AddComponent<GizmoUtilBehaviour>();
             controller.GizmoUtil = gizmoUtil;
-            return parent;
+            return go;
         }
 
         public void OnDrawGizmosSelected()
