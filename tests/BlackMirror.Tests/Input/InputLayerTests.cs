@@ -107,5 +107,25 @@ namespace BlackMirror.Tests.Input
             Assert.Equal(new[] { "interaction QTEA Activated" }, _calls);
             Assert.DoesNotContain(GameStart.Log, l => l.StartsWith("ArgumentException"));
         }
+
+        [Fact]
+        public void ActionUnregisteredTwiceBeforeTheNextUpdateCanBeRegisteredAgain()
+        {
+            StartGame();
+            var layer = new InputLayer("Menu", InputLayerGroup.UI, true, _input, _footer);
+            var handler = Record("menu");
+            layer.RegisterAction(InputAction.UICancel, handler);
+            layer.Push();
+            Frames.Run(1);
+            layer.UnregisterAction(InputAction.UICancel, handler);
+            layer.UnregisterAction(InputAction.UICancel, handler);
+            Frames.Run(1);
+            layer.RegisterAction(InputAction.UICancel, handler);
+            Frames.Run(1);
+
+            Frames.Press(KeyCode.Escape);
+
+            Assert.Equal(new[] { "menu UICancel Activated", "menu UICancel Deactivated" }, _calls);
+        }
     }
 }

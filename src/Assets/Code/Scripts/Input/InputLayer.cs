@@ -380,7 +380,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
 				_handlerToRegister.Remove(register);
 			} else {
 				if (_actionHandler.ContainsKey (action)) {
-					_handlerToUnRegister.Add (_actionHandler [action]);
+					if (!_handlerToUnRegister.Contains (_actionHandler [action]))
+						_handlerToUnRegister.Add (_actionHandler [action]);
 				} else {
 					Debug.LogWarning("Cannot remove action handler. Input layer does not have action handler for " + action.ToString());
 				}
