@@ -802,7 +802,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input
 
         public SmoothAxis GetSmoothAxis(InputLayer layer, InputAxis axis, float smoothTime)
         {
-            SmoothAxis smoothAxis = _smoothAxes.Find(smooth => smooth.Axis == axis && smooth.SmoothTime == smoothTime);
+            SmoothAxis smoothAxis = _smoothAxes.Find(smooth => smooth.Layer == layer && smooth.Axis == axis && smooth.SmoothTime == smoothTime);
 
             if (smoothAxis == null)
             {
