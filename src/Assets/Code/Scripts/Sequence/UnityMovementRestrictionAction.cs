@@ -13,6 +13,13 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Sequence
             var sceneObjectMap = ServiceLocator.GetService<ISceneObjectMap>();
             var sceneObject = sceneObjectMap.GetAssetRepresentation(SceneObjectId);
 
+            if (sceneObject == null)
+            {
+                Debug.LogError("Could not find scene object " + SceneObjectId);
+                base.Start();
+                return;
+            }
+
             var movementController = sceneObject.GetComponent<CharacterMovementController>();
 
             if (movementController == null)
