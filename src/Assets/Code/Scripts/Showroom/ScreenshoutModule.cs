@@ -80,6 +80,7 @@ Screenshots are placed in ""<user documents>/BlackMirror/BlackMirrorScreenshots"
             byte[] bytes = screenShot.EncodeToPNG();
             File.WriteAllBytes(filename, bytes);
             UnityEngine.Object.Destroy(renderTexture);
+            UnityEngine.Object.Destroy(screenShot);
         }
 
         private static string GetFileName(string postfix)
