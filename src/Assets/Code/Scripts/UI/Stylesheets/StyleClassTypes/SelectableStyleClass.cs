@@ -30,7 +30,7 @@ namespace Assets.Code.Scripts.UI.Stylesheets.StyleClassTypes
             ColorProperties.Add(pressedColor);
 
             ColorStyleProperty disabledColor = new ColorStyleProperty();
-            disabledColor.name = "NormalColor";
+            disabledColor.name = "DisabledColor";
             ColorProperties.Add(disabledColor);
 
             FloatStyleProperty colorMultiplier = new FloatStyleProperty();
