@@ -50,7 +50,7 @@ namespace Assets.Code.Scripts.UI.Stylesheets
             var normalColor = styleClass.AddProperty<ColorStyleProperty>("NormalColor");
             var highlightedColor = styleClass.AddProperty<ColorStyleProperty>("HighlightedColor");
             var pressedColor = styleClass.AddProperty<ColorStyleProperty>("PressedColor");
-            var disabledColor = styleClass.AddProperty<ColorStyleProperty>("NormalColor");
+            var disabledColor = styleClass.AddProperty<ColorStyleProperty>("DisabledColor");
             var colorMultiplier = styleClass.AddProperty<FloatStyleProperty>("ColorMultiplier");
             var fadeDuration = styleClass.AddProperty<FloatStyleProperty>("FadeDuration");
 
