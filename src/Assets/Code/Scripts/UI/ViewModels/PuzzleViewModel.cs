@@ -437,7 +437,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 		
 		private bool IsShownPuzzleSolved()
 		{
-			return _currentPuzzle.IsSolved();
+			return _currentPuzzle == null || _currentPuzzle.IsSolved();
 		}
 		
 		private void CenterSolvedPuzzle()
