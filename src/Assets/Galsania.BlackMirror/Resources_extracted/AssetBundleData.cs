@@ -106,7 +106,7 @@ namespace GalsaNia.BlackMirror.ResourceSystem {
 
         public T GetAsset<T>(string name) where T : UnityEngine.Object {
             if (!string.IsNullOrEmpty(BasePathName)) {
-                name = Path.Combine(BasePathName, name);
+                name = Path.Combine(BasePathName, name).Replace('\\', '/');
             }
             return _bundle.LoadAsset<T>(name);
         }
