@@ -59,9 +59,9 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Raw
                     case AxisSide.Both:
                         return Value != 0f;
                     case AxisSide.Negative:
-                        return Value < 0f;
+                        return Inverted ? Value > 0f : Value < 0f;
                     case AxisSide.Positive:
-                        return Value > 0f;
+                        return Inverted ? Value < 0f : Value > 0f;
                     default:
                         throw new NotImplementedException();
                 }
