@@ -132,6 +132,9 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Input.Raw
 
         ControllerGlyphType GetGlyphType()
         {
+            if (_player == null)
+                return ControllerGlyphType.None;
+
             Rewired.Controller lastActiveController = _player.controllers.GetLastActiveController();
 
             if (lastActiveController == null && _player.controllers.joystickCount > 0)
