@@ -283,6 +283,17 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Scenes
                 }
                 Debug.Log("... done");
             }
+            else
+            {
+                IEnumerable<string> required = _resourceMapping.GetRequiredPackagesForContextIds(_targetedContexts.ContextIds.ToArray());
+                foreach (string package in _loadedPackages.Except(required).ToArray())
+                {
+                    Debug.Log("releasing package '" + package + "' ...");
+                    _resourceManager.ReleasePackage(package, "active_scene");
+                    Debug.Log("... released.");
+                    yield return null;
+                }
+            }
         }
 
 	    private IEnumerator ReleasePackages()
