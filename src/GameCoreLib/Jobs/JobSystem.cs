@@ -147,7 +147,8 @@ namespace GalsaNia.GameCoreLib.Jobs
         {
             if (!TryStart(job))
             {
-                return true;
+                // one that may not execute yet waits; one that failed to start has ended
+                return job.MayExecute;
             }
             var composite = job as Job;
             if (composite != null)

@@ -199,6 +199,25 @@ namespace BlackMirror.Tests.Framework
             Assert.True(job.IsDone);
         }
 
+        [Fact]
+        public void JobThatMayNotExecuteYetWaitsUntilItMay()
+        {
+            var root = GameCoreRoot.Create(new TestPlugin(services => { }));
+            root.Initialize();
+            var ran = false;
+            var job = ServiceLocator.GetService<IJobSystem>().CreateJob<Job>("waiting");
+            job.MayExecute = false;
+            job.AddMainTask(0, () => ran = true);
+            Frames.Run(3);
+            var ranEarly = ran;
+
+            job.MayExecute = true;
+            Frames.Until(() => job.IsDone);
+
+            Assert.False(ranEarly);
+            Assert.True(ran);
+        }
+
         private class Listener
         {
             public readonly List<object> Received = new List<object>();
