@@ -59,17 +59,24 @@ namespace GalsaNia.GameCoreLib.Remoting
 
         private void Serve(TcpClient client)
         {
-            using (client)
-            using (var stream = client.GetStream())
-            using (var reader = new StreamReader(stream))
-            using (var writer = new StreamWriter(stream))
+            try
             {
-                string line;
-                while ((line = ReadLine(reader)) != null)
+                using (client)
+                using (var stream = client.GetStream())
+                using (var reader = new StreamReader(stream))
+                using (var writer = new StreamWriter(stream))
                 {
-                    writer.WriteLine(JsonSerializer.Serialize(Answer(line), RemoteCall.Options));
-                    writer.Flush();
+                    string line;
+                    while ((line = ReadLine(reader)) != null)
+                    {
+                        writer.WriteLine(JsonSerializer.Serialize(Answer(line), RemoteCall.Options));
+                        writer.Flush();
+                    }
                 }
+            }
+            catch (IOException)
+            {
+                // the caller went away before the answer was written
             }
         }
 
