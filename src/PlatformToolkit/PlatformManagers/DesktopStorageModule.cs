@@ -190,7 +190,7 @@ namespace GalsaNia.PlatformToolkit.PlatformManagers
                 return CreateResult.FileTooLarge;
             }
 
-            if (!IsQuotaExempt(extension) && !HasRoomFor(data.Length))
+            if (!IsQuotaExempt(extension) && !(IsEssential(extension) ? GetAvailableSpace() >= data.Length : HasRoomFor(data.Length)))
             {
                 _control.Log("Storage: no room for " + name + "." + extension);
                 ShowStorageFullNotification();
@@ -365,6 +365,11 @@ namespace GalsaNia.PlatformToolkit.PlatformManagers
         private bool IsQuotaExempt(string extension)
         {
             return _settings.IgnoreQuotaStorageExtensions != null && _settings.IgnoreQuotaStorageExtensions.Contains(extension);
+        }
+
+        private bool IsEssential(string extension)
+        {
+            return _settings.EssentialStorageExtensions != null && _settings.EssentialStorageExtensions.Contains(extension);
         }
 
         // the desktop has no storage quota of its own: the disk is the limit, less room kept for one
