@@ -25,7 +25,7 @@ namespace GalsaNia.Audio
 				speech.TimedUpdate(dt);
 				if (speech.IsDone)
 				{
-					if (!speech.IsDummyPlayback)
+					if (!speech.IsDummyPlayback && speech.Clip != null)
 						Resources.UnloadAsset(speech.Clip);
 				}
 			}
