@@ -139,11 +139,13 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl
             }
 
             var startPos = ftarget.target.position;
+            var startRot = ftarget.target.rotation;
             var startWeight = ftarget.positionWeight;
 
             while(time > 0 && t < time)
             {
                 ftarget.target.position = Vector3.Lerp(startPos, GetTargetPosition(target, offset), t/time);
+                ftarget.target.rotation = Quaternion.Slerp(startRot, GetTargetRotation(target, offset), t/time);
 
                 ftarget.positionWeight = Mathf.Lerp(startWeight, 1, t/time);
                 ftarget.rotationWeight = Mathf.Lerp(startWeight, 1, t/time);
@@ -158,6 +160,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CharacterControl
                 yield return null;
             }
             ftarget.target.position = GetTargetPosition(target, offset);
+            ftarget.target.rotation = GetTargetRotation(target, offset);
             ftarget.positionWeight = 1;
             ftarget.rotationWeight = 1;
 
