@@ -48,7 +48,7 @@ public class ExamineCam : MonoBehaviour
 	{
 		if (DebugLabel != null)
 		{
-			DebugLabel.text = "CurrentCam: ExamineCam (" + (Target == null ? "null" : Target.parent.name + "." + Target.name) + ")";
+			DebugLabel.text = "CurrentCam: ExamineCam (" + (Target == null ? "null" : (Target.parent == null ? "" : Target.parent.name + ".") + Target.name) + ")";
 		}
 		if (Target == null)
 		{
