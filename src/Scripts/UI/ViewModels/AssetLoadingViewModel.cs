@@ -145,8 +145,10 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
 
         private void OnPackageLoaded (LoadingAssetJob preloadAssetJob)
         {
-            if (_lastPackageRequest == preloadAssetJob)
-                _lastPackageRequest = null;
+            //superseded requests were already released in PreloadAsset
+            if (_lastPackageRequest != preloadAssetJob)
+                return;
+            _lastPackageRequest = null;
 
             //wrong model, oups
             if (_requestedAsset != preloadAssetJob.Component)
@@ -161,6 +163,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.ViewModels
                 if (_currentInstantiationJob.Component == preloadAssetJob.Component)
                     return;
 
+                if (_pendingAssetInstantiation != preloadAssetJob.Component)
+                    ReleasePackage(_pendingAssetInstantiation);
                 _pendingAssetInstantiation = preloadAssetJob.Component;
                 return;
             }
