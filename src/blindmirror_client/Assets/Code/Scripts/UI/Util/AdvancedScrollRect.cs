@@ -65,7 +65,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Util
             get
             {
                 if (UnityEngine.Application.isPlaying)
-                    return content.sizeDelta.y - 2 * (MoveUpButton.transform as RectTransform).sizeDelta.y > viewport.sizeDelta.y + 0.01f;
+                    return content.sizeDelta.y - 2 * ((MoveUpButton != null ? MoveUpButton : MoveDownButton).transform as RectTransform).sizeDelta.y > viewport.sizeDelta.y + 0.01f;
                 return true;
             }
         }
@@ -74,7 +74,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Util
             get
             {
                 if (UnityEngine.Application.isPlaying)
-                    return content.sizeDelta.x - 2 * (MoveRightButton.transform as RectTransform).sizeDelta.x > viewport.sizeDelta.x + 0.01f;
+                    return content.sizeDelta.x - 2 * ((MoveRightButton != null ? MoveRightButton : MoveLeftButton).transform as RectTransform).sizeDelta.x > viewport.sizeDelta.x + 0.01f;
                 return true;
             }
         }
