@@ -70,7 +70,7 @@ namespace GalsaNia.Animations.Entities
 
         public void ParseTextAsset(TextAsset textAsset)
         {
-            var data = textAsset.text.Substring(0, 1);
+            var data = textAsset.text.Length > 0 ? textAsset.text.Substring(0, 1) : string.Empty;
             if (data == "<")
             {
                 this.ParseXML(textAsset.text);
@@ -124,7 +124,7 @@ namespace GalsaNia.Animations.Entities
         {
             var xmlResources = data as string[];
             foreach (string txt in xmlResources)
-                ParseXML(txt);
+                ServiceLocator.GetService<IJobSystem>().RunInMainThread(() => ParseXML(txt)).WaitOne();
         }
 
         /// <summary>
