@@ -54,6 +54,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets
             _ingameInput.QTEInteraction.RegisterAction(InputAction.DebugSkip, OnAction);
 
             UpdateInputType(_inputManager.InputType);
+            ServiceLocator.GetService<IMessageBus>().UnsubscribeAll(this);
             ServiceLocator.GetService<IMessageBus>().Subscribe<InputTypeChangedMessage>(OnInputTypeChanged);
 
             StartAnimation();
@@ -172,6 +173,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets
 
         public virtual void ClearStage()
         {
+            ServiceLocator.GetService<IMessageBus>().UnsubscribeAll(this);
             Hide();
             Stage = null;
             ClearMemberVariables();
@@ -210,6 +212,13 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.Widgets
         protected virtual void LateUpdate()
         {
             UpdateAnchor();
+        }
+
+        protected virtual void OnDestroy()
+        {
+            IMessageBus messageBus = ServiceLocator.GetService<IMessageBus>();
+            if (messageBus != null)
+                messageBus.UnsubscribeAll(this);
         }
 
         private void UpdateAnchor()
