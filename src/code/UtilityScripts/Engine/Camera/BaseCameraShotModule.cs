@@ -154,7 +154,7 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.CameraSystem
 			float distance = deltaTime * Inertia.SpeedCurve.Evaluate(Mathf.Abs(_currentSpeedCurvePosition)) * Inertia.MaxSpeed;
 			float tempSpeedCurvePosition = Mathf.Abs (_currentSpeedCurvePosition);
 
-			while(tempSpeedCurvePosition > 0) {
+			while(tempSpeedCurvePosition > 0 && deltaTime > 0) {
 				distance += deltaTime * Inertia.SpeedCurve.Evaluate(tempSpeedCurvePosition) * Inertia.MaxSpeed;
 				tempSpeedCurvePosition -= deltaTime / Inertia.DecelerationTimeInSeconds;
 			}
