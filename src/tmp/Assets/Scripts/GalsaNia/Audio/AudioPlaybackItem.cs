@@ -154,7 +154,8 @@ namespace GalsaNia.Audio
 
 				}
 			}
-			if (!_paused && !_source.isPlaying && _managed)
+			if (!_paused && !_source.isPlaying && _managed
+				&& !(_source.clip != null && _source.clip.loadState == AudioDataLoadState.Loading))
 			{
 				Release();
 			}
