@@ -112,6 +112,8 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Scenes
                 _currentJob.AddCoroutine(190, Unload());
 
                 _currentJob.AddCoroutine(200, RequestPackages( (float p) => _currentJob.SetProgress(p*0.6f) ));
+
+                _currentJob.AddCoroutine(250, ReleasePackages());
                 
                 _currentJob.AddCoroutine(300, LoadScenes( (float p) => _currentJob.SetProgress(0.6f + p*0.2f) ));
                 
@@ -282,17 +284,6 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.Scenes
                     yield return null;
                 }
                 Debug.Log("... done");
-            }
-            else
-            {
-                IEnumerable<string> required = _resourceMapping.GetRequiredPackagesForContextIds(_targetedContexts.ContextIds.ToArray());
-                foreach (string package in _loadedPackages.Except(required).ToArray())
-                {
-                    Debug.Log("releasing package '" + package + "' ...");
-                    _resourceManager.ReleasePackage(package, "active_scene");
-                    Debug.Log("... released.");
-                    yield return null;
-                }
             }
         }
 
