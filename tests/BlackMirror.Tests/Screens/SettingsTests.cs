@@ -104,5 +104,24 @@ namespace BlackMirror.Tests.Screens
             Assert.Equal(0.5f, shown, 3);
             Assert.Equal(0.35f, gamma.FloatValue, 3);
         }
+
+        [Fact]
+        public void ADestroyedSettingWidgetNoLongerFollowsItsSetting()
+        {
+            var gui = new Gui();
+            gui.Open();
+            var gamma = ServiceLocator.GetService<IConfig>().GetSetting<FloatConfigSetting>("gamma");
+            var brightness = gui.Add<FloatSliderSettingWidget>("Brightness", false);
+            brightness.SettingName = "gamma";
+            brightness.gameObject.SetActive(true);
+            Frames.Run(1);
+            var shown = brightness.Slider.value;
+
+            UnityEngine.Object.Destroy(brightness.gameObject);
+            Frames.Run(1);
+            gamma.Value = "1";
+
+            Assert.Equal(shown, brightness.Slider.value);
+        }
     }
 }

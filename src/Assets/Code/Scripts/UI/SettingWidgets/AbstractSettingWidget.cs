@@ -58,6 +58,12 @@ namespace GalsaNia.BlackMirror.Assets.Code.Scripts.UI.SettingWidgets
             this.UpdateGUIElements();
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            ServiceLocator.GetService<IMessageBus>().Unsubscribe<ConfigTempChangedMessage>(_sub);
+        }
+
         private void OnValueChanged(ConfigTempChangedMessage msg)
         {
             if (_setting != null && msg.Key == this._setting.Key)
