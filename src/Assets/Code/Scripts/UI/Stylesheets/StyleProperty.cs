@@ -7,7 +7,7 @@ namespace Assets.Code.Scripts.UI.Stylesheets
     {
         public string name;
 
-        [SerializeField]
+        [field: SerializeField]
         public StylePropertyType PropertyType { get; protected set; }
 
         protected StyleProperty() {}
